@@ -10,13 +10,10 @@ using log4net;
 using VellaLix.Utils;
 using VellaLix.Utils.http;
 using VellaLix.Utils.Common;
-using VellaLix.Utils.config;
-using VellaLix.Properties;
 using VellaLix.Service.Types;
 using VellaLix.Module.DataCenter;
 using VellaLix.Service.RestAPI.Rx;
 using System.Management;
-using VellaLix.Service.Consts;
 
 namespace VellaLix.Module.RestAPI
 {
@@ -48,6 +45,7 @@ namespace VellaLix.Module.RestAPI
             mCpuSpec = new CPUSpec();
             mProvision = new Provision(deviceType , mCpuSpec);
 
+            RxRestAPI.StatusMapper = GetRestResponseStatusCode;
             InitAPI = new InitRestAPI(mUris);
             AccountAPI = new AccountRestAPI(mUris);
             MeetingAPI = new MeetingRestAPI(mUris);
@@ -184,6 +182,10 @@ namespace VellaLix.Module.RestAPI
                             case 1000004:
                                 {
                                     return RestAPIResults.E_1000004_UserLoginUseCustomClient;
+                                }
+                            case 1000005:
+                                {
+                                    return RestAPIResults.E_1000005_NeedNormalLoginAgain;
                                 }
                             // Returns a result whose name says 403 even though it sits in the 400
                             // branch; 400 with 2016 and 403 with 2016 give the same result.
@@ -592,36 +594,7 @@ namespace VellaLix.Module.RestAPI
                     // The identity comes from the shared login request, which is still the empty
                     // account unless another login set it.
                     Response.indentity = loginRequest.account;
-                    loginData = Response;
-                    // The security key and user id must be stored on the URIs before the follow-up
-                    // requests below, because those requests are built from mUris.
-                    mUris.mSecureKey = Response.securityKey;
-                    // userProfile is dereferenced here before the null check below, so a response
-                    // with no profile throws and ends as ServerError.
-                    mUris.userid = Response.userProfile.id;
-                    mProvision.deviceId = Response.userDevice.id;
-                    var userp = Response.userProfile;
-                    if (userp != null)
-                    {
-                        mProvision.id = userp.id.ToString();
-                        // When the server sends no callUri, one is built as "<id>@<deviceType>",
-                        // for example "12345@PC".
-                        mProvision.uri = string.IsNullOrEmpty(Response.callUri) ? startCallUri(userp.id.ToString(), mProvision.deviceType) : Response.callUri;
-                        mProvision.displayName = userp.displayName;
-                    }
-                    mProvision.softwareVersion = VersionUtil.getSoftwareVersion();
-                    GetBaseInfo();
-                    GetMakeCallBaseInfo();
-                    checkContactVersion();
-                    // Get user domain/common/file config
-
-                    getServerConfig();
-                    GetMultiConfig(Response.indentity, Response.enterpriseSecurityConfigTimeMillis);
-
-                    getDeviceConfig();
-                    getDeviceList();
-                    getCloudMeetingList(-1);
-                    mCallbacks.onRestUserProfileChanged(Response.userProfile, Response.userInEnterprise, Response.userDevice, Response.securityKey, false, false);
+                    ApplyLoginResponse(Response);
 
                 }
                 catch (Exception exception)
@@ -634,6 +607,44 @@ namespace VellaLix.Module.RestAPI
             }
             // Always called exactly once, whether the login succeeded or failed.
             mCallbacks.onRestLoginResult(Response, status);
+        }
+
+        /// <summary>
+        /// Keeps the identity of a logged-in user on the URIs and the provision, sends the
+        /// follow-up requests and hands the profile to the callbacks.
+        /// </summary>
+        private void ApplyLoginResponse(LoginResponse Response)
+        {
+            loginData = Response;
+            // The security key and user id must be stored on the URIs before the follow-up
+            // requests below, because those requests are built from mUris.
+            mUris.mSecureKey = Response.securityKey;
+            // userProfile is dereferenced here before the null check below, so a response
+            // with no profile throws and ends as ServerError.
+            mUris.userid = Response.userProfile.id;
+            mProvision.deviceId = Response.userDevice.id;
+            var userp = Response.userProfile;
+            if (userp != null)
+            {
+                mProvision.id = userp.id.ToString();
+                // When the server sends no callUri, one is built as "<id>@<deviceType>",
+                // for example "12345@PC".
+                mProvision.uri = string.IsNullOrEmpty(Response.callUri) ? startCallUri(userp.id.ToString(), mProvision.deviceType) : Response.callUri;
+                mProvision.displayName = userp.displayName;
+            }
+            mProvision.softwareVersion = VersionUtil.getSoftwareVersion();
+            GetBaseInfo();
+            GetMakeCallBaseInfo();
+            checkContactVersion();
+            // Get user domain/common/file config
+
+            getServerConfig();
+            GetMultiConfig(Response.indentity, Response.enterpriseSecurityConfigTimeMillis);
+
+            getDeviceConfig();
+            getDeviceList();
+            getCloudMeetingList(-1);
+            mCallbacks.onRestUserProfileChanged(Response.userProfile, Response.userInEnterprise, Response.userDevice, Response.securityKey, false, false);
         }
 
         /// <summary>

@@ -31,5 +31,13 @@ namespace VellaLix.Utils.Common
                 return source.Substring(source.Length - tail_length);
             return source;
         }
+
+        /// <summary>
+        /// Drops every whitespace character, for example " 138 0013 " gives "1380013".
+        /// </summary>
+        public static string RemoveWhiteSpace(this string str)
+        {
+            return new string(str.Where(c => !char.IsWhiteSpace(c)).ToArray());
+        }
     }
 }

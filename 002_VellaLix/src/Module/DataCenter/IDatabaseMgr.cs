@@ -1,0 +1,7 @@
+namespace VellaLix.Module.DataCenter
+{
+    /// <summary>The client's local store.</summary>
+    public interface IDatabaseMgr
+    {
+    }
+}
