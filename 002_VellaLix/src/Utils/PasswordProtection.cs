@@ -6,16 +6,23 @@ using System.Text;
 namespace VellaLix.Utils
 {
     /// <summary>
-    /// Protects passwords and tokens kept in the local store with the current user's data
-    /// protection key, and tells whether a password meets the enhanced password rule.
+    /// Protects passwords and tokens kept in the local store with a key of this user on this
+    /// machine, and tells whether a password meets the enhanced password rule. The same text
+    /// always gives the same protected form, so a stored entry can be found by it.
     /// </summary>
     public static class PasswordProtection
     {
+        private static readonly byte[] Key = SHA256.Create().ComputeHash(
+            Encoding.UTF8.GetBytes("VellaLix|" + Environment.MachineName + "|" + Environment.UserName));
+
         public static string protect(string text)
         {
             if (string.IsNullOrEmpty(text)) return text;
-            byte[] data = ProtectedData.Protect(Encoding.UTF8.GetBytes(text), null, DataProtectionScope.CurrentUser);
-            return Convert.ToBase64String(data);
+            using (var aes = CreateAes())
+            {
+                byte[] data = Encoding.UTF8.GetBytes(text);
+                return Convert.ToBase64String(aes.CreateEncryptor().TransformFinalBlock(data, 0, data.Length));
+            }
         }
 
         /// <summary>Text that cannot be unprotected gives an empty string.</summary>
@@ -24,13 +31,24 @@ namespace VellaLix.Utils
             if (string.IsNullOrEmpty(text)) return text;
             try
             {
-                byte[] data = ProtectedData.Unprotect(Convert.FromBase64String(text), null, DataProtectionScope.CurrentUser);
-                return Encoding.UTF8.GetString(data);
+                using (var aes = CreateAes())
+                {
+                    byte[] data = Convert.FromBase64String(text);
+                    return Encoding.UTF8.GetString(aes.CreateDecryptor().TransformFinalBlock(data, 0, data.Length));
+                }
             }
             catch (Exception)
             {
                 return string.Empty;
             }
+        }
+
+        private static Aes CreateAes()
+        {
+            var aes = Aes.Create();
+            aes.Key = Key;
+            aes.IV = Key.Take(16).ToArray();
+            return aes;
         }
 
         /// <summary>
