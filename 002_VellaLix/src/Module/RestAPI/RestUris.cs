@@ -11,7 +11,7 @@ namespace VellaLix.Module.RestAPI
     /// when the setting carries its own scheme and port ("http://127.0.0.1:8080"). Once a login
     /// has set them, the security key and user id go with the requests that need them.
     /// </summary>
-    public class RestUris
+    public partial class RestUris
     {
         private const string ApiPath = "/api/rest/v3/";
 
