@@ -2,10 +2,10 @@ using System.Collections.Generic;
 
 namespace VellaLix.Service.Types
 {
+    /// <summary>A sign-in to a meeting; the display name defaults to the user's own.</summary>
     public class SignVo
     {
         public string meetingNumber { get; set; }
-        public long userId { get; set; }
         public string displayName { get; set; }
     }
 
@@ -18,21 +18,23 @@ namespace VellaLix.Service.Types
     public class CloudMeetingRoom
     {
         public string meetingNumber { get; set; }
-        public string meetingRoomName { get; set; }
+        public string displayName { get; set; }
         public bool autoMute { get; set; }
         public bool autoRecord { get; set; }
     }
 
     public class AiUserInfoResponse
     {
-        public int id { get; set; }
+        public int userId { get; set; }
         public string name { get; set; }
     }
 
+    /// <summary>The server sends name and profile; userId and imageId are set by the client.</summary>
     public class AiUserProfileResponse
     {
         public int userId { get; set; }
         public string imageId { get; set; }
+        public string name { get; set; }
         public string profile { get; set; }
     }
 
@@ -41,11 +43,13 @@ namespace VellaLix.Service.Types
         public string shortUrl { get; set; }
     }
 
+    /// <summary>The password is sent to the meeting's owner only.</summary>
     public class ShareConferenceInfoResponse
     {
         public string meetingNumber { get; set; }
         public string title { get; set; }
-        public string shareUrl { get; set; }
+        public string shareCode { get; set; }
+        public string password { get; set; }
     }
 
     public class RecordAuthor
@@ -55,7 +59,6 @@ namespace VellaLix.Service.Types
 
     public class ChargeStorage
     {
-        public bool enough { get; set; }
         public long usedBytes { get; set; }
         public long totalBytes { get; set; }
     }
@@ -70,16 +73,15 @@ namespace VellaLix.Service.Types
 
     public class CallHistory
     {
-        public string callNumber { get; set; }
+        public string number { get; set; }
         public string displayName { get; set; }
         public long startTime { get; set; }
-        public long duration { get; set; }
     }
 
     public class EndMeetingResponse
     {
         public string meetingId { get; set; }
-        public bool ended { get; set; }
+        public string meetingNumber { get; set; }
     }
 
     public class FraudKeysResponse
