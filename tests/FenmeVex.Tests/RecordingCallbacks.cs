@@ -18,5 +18,14 @@ namespace FenmeVex.Tests
         public void onRestSDKUserResponse(SDKUserResponse resp, RestAPIResults result) => Others.Add((resp, result));
         public void onRestSDKConferenceResponse(SDKConferenceResponse resp, RestAPIResults result) => Others.Add((resp, result));
         public void onRestGetDefaultSite(AutonetTestServer server, RestAPIResults result) => Others.Add((server, result));
+        public void onRestGetVerificationCodeResult(RestAPIResults result) => Others.Add(result);
+        public void onRestVerifyVerificationCodeResult(RestAPIResults result) => Others.Add(result);
+        public void onRestGetAnonymousVerficationCodeResult(RestAPIResults result) => Others.Add(result);
+        public void onRestRegisterResult(RestAPIResults result) => Others.Add(result);
+        public void onRestCheckRegisterFormatResult(RestAPIResults result) => Others.Add(result);
+        public void onRestEnhancePasswordConfigResult(bool enhance, RestAPIResults result) => Others.Add((enhance, result));
+        public void onRestLoginQRInfoResult(LoginQRInfo info, RestAPIResults result) => Others.Add((info, result));
+        public void onRestLoginQRCodeStatus(LoginQRstatus status, RestAPIResults result) => Others.Add((status, result));
+        public void onRestEnterpriseDomainResponse(string buf, RestAPIResults result) => Others.Add((buf, result));
     }
 }

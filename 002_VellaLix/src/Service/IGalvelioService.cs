@@ -1,4 +1,6 @@
+using VellaLix.Module.DataCenter;
 using VellaLix.Module.RestAPI;
+using VellaLix.Service.GalvelioService.GalvelioEvent;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Service.Types;
 
@@ -10,6 +12,9 @@ namespace VellaLix.Service
     /// </summary>
     public interface IGalvelioService
     {
+        /// <summary>The events that carry the results.</summary>
+        GalvelioEvents AccessEvents();
+
         InitRestAPI InitAPI();
 
         void restLogin(string account, string password, LoginResponse lastResponse);
@@ -51,11 +56,40 @@ namespace VellaLix.Service
 
     public static class GalvelioServiceFactory
     {
-        private static IGalvelioService instance;
+        private static readonly object sync = new object();
+        private static GalvelioService.GalvelioService instance;
 
+        /// <summary>The one service, made at first use over the store in the user's application-data folder.</summary>
         public static IGalvelioService getGalvelioService()
         {
-            return instance;
+            return Instance();
+        }
+
+        /// <summary>Makes the one service over the given store, in place of the one there was.</summary>
+        public static IGalvelioService init(IDatabaseMgr store)
+        {
+            lock (sync)
+            {
+                return instance = new GalvelioService.GalvelioService(store);
+            }
+        }
+
+        public static IDatabaseMgr getDatabaseMgr()
+        {
+            return Instance().DatabaseMgr;
+        }
+
+        public static VellaLix.Module.RestAPI.RestAPI getRestAPI()
+        {
+            return Instance().RestApi;
+        }
+
+        private static GalvelioService.GalvelioService Instance()
+        {
+            lock (sync)
+            {
+                return instance ?? (instance = new GalvelioService.GalvelioService(new JsonDatabaseMgr(null)));
+            }
         }
     }
 }

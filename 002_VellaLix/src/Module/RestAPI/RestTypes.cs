@@ -20,6 +20,26 @@ namespace VellaLix.Module.RestAPI
         void onRestSDKConferenceResponse(SDKConferenceResponse resp, RestAPIResults result);
 
         void onRestGetDefaultSite(AutonetTestServer server, RestAPIResults result);
+
+        void onRestGetVerificationCodeResult(RestAPIResults result);
+
+        void onRestVerifyVerificationCodeResult(RestAPIResults result);
+
+        void onRestGetAnonymousVerficationCodeResult(RestAPIResults result);
+
+        void onRestRegisterResult(RestAPIResults result);
+
+        void onRestCheckRegisterFormatResult(RestAPIResults result);
+
+        /// <summary>enhance: new passwords must meet the enhanced rule.</summary>
+        void onRestEnhancePasswordConfigResult(bool enhance, RestAPIResults result);
+
+        void onRestLoginQRInfoResult(LoginQRInfo info, RestAPIResults result);
+
+        void onRestLoginQRCodeStatus(LoginQRstatus status, RestAPIResults result);
+
+        /// <summary>buf is the LDAPResponse JSON, or null when refused.</summary>
+        void onRestEnterpriseDomainResponse(string buf, RestAPIResults result);
     }
 
     public enum CallInfoType
@@ -49,6 +69,8 @@ namespace VellaLix.Module.RestAPI
         public long enterpriseSecurityConfigTimeMillis { get; set; }
         public bool userInEnterprise { get; set; }
         public bool initPassword { get; set; }
+        /// <summary>Sent with a QR or automatic scan login: the tickets for the next automatic scan login.</summary>
+        public ScanLoginTickets tickets { get; set; }
     }
 
     public class UserProfile
@@ -94,7 +116,7 @@ namespace VellaLix.Module.RestAPI
     {
         public string platformCode { get; set; }
         public string code { get; set; }
-        public string state { get; set; }
+        public string personId { get; set; }
         public string deviceSn { get; set; }
     }
 
@@ -123,6 +145,7 @@ namespace VellaLix.Module.RestAPI
         public string phone { get; set; }
         public string verifyCode { get; set; }
         public string deviceSn { get; set; }
+        public string deviceDisplayName { get; set; }
     }
 
     public class PhoneRegisterAndLoginRequest
@@ -132,6 +155,45 @@ namespace VellaLix.Module.RestAPI
         public string displayName { get; set; }
         public string password { get; set; }
         public string deviceSn { get; set; }
+        public string deviceDisplayName { get; set; }
+    }
+
+    /// <summary>purpose: "register", "forgot" or "login" when a code is asked for; verifyCode when one is checked.</summary>
+    public class VerifyCodeRequest
+    {
+        public string phone { get; set; }
+        public string purpose { get; set; }
+        public string verifyCode { get; set; }
+    }
+
+    public class RegisterRequest
+    {
+        public string account { get; set; }
+        public string name { get; set; }
+        public string password { get; set; }
+        public string email { get; set; }
+        public string verifyCode { get; set; }
+    }
+
+    /// <summary>type 0: value is a Base64 email address.</summary>
+    public class RegisterFormatRequest
+    {
+        public int type { get; set; }
+        public string value { get; set; }
+    }
+
+    /// <summary>An empty oldPassword with a verifyCode resets a forgotten password.</summary>
+    public class ChangePasswordRequest
+    {
+        public string account { get; set; }
+        public string oldPassword { get; set; }
+        public string newPassword { get; set; }
+        public string verifyCode { get; set; }
+    }
+
+    public class EnhancePasswordConfigResponse
+    {
+        public bool enhancePassword { get; set; }
     }
 
     public class ZoneDomainRequest
@@ -190,11 +252,10 @@ namespace VellaLix.Module.RestAPI
         public int storeDuration { get; set; }
     }
 
+    /// <summary>code: 201 waiting for a scan, 202 scanned, 203 expired, 204 confirmed on the phone, 205 cancelled.</summary>
     public class LoginQRstatus
     {
         public int code { get; set; }
-        public LoginResponse loginResponse { get; set; }
-        public ScanLoginTickets tickets { get; set; }
     }
 
     public class ThirdPlatform

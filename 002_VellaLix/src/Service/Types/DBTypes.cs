@@ -45,19 +45,24 @@ namespace VellaLix.Service.Types
 
     public class DBEnterpriseDomain
     {
-        public DBEnterpriseDomain(string domain, bool remember)
+        public DBEnterpriseDomain(string domain, bool rememberDomain)
         {
             Domain = domain;
-            RememberDomain = remember;
+            RememberDomain = rememberDomain;
         }
 
         public string Domain { get; }
         public bool RememberDomain { get; }
     }
 
-    /// <summary>The last login response saved for an account that logs in by itself.</summary>
+    /// <summary>
+    /// The login response saved for an account that logs in by itself, found by the account and
+    /// its protected password. Its securityKey is kept protected.
+    /// </summary>
     public class DBUserAutoLoginInfo
     {
+        public string userID { get; set; }
+        public string password { get; set; }
         public string loginResponseInfo { get; set; }
         public DateTime startTime { get; set; }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using VellaLix.Module.RestAPI;
@@ -71,6 +72,18 @@ namespace VellaLix.Service.RestAPI.Rx
     {
         public AccountRestAPI(RestUris uris) : base(uris)
         {
+        }
+
+        /// <summary>
+        /// Changes the account's password; an empty oldPwd with a verifyCode resets a forgotten one.
+        /// A wrong or expired code is the view's E_MODIFY_PASSWORD_ERROR.
+        /// </summary>
+        public IObservable<RxHttpResult> ChangePassword(string oldPwd, string newPwd, string account, string verifyCode)
+        {
+            var put = new HttpPut(uris.getChangePassword());
+            put.setData(JsonUtil.toJson(new ChangePasswordRequest { account = account, oldPassword = oldPwd, newPassword = newPwd, verifyCode = verifyCode }));
+            return GetNoDataResultObservable(put).Select(result => result.Code == RestAPIResults.E_403_2034_VertifyCodeError
+                ? new RxHttpResult(RestAPIResults.E_MODIFY_PASSWORD_ERROR, result.ErrorDataBuf) : result);
         }
     }
 
