@@ -27,15 +27,12 @@ using FenmeVex.View.PopupWindows;
 using FenmeVex.View.Utils.ShellHelpers;
 using FenmeVex.ViewModel;
 using FenmeVex.ViewModel.Data;
-using FenmeVex.ViewModel.EnterpriseAddressBook;
 using VellaLix.Module.RestAPI;
 using VellaLix.Service.GalvelioService.GalvelioEvent;
 using VellaLix.Service.GalvelioService.GalvelioEvent.SDKEvent;
 using VellaLix.Service.RestAPI.Rx;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;
-using FenmeVex.View.PopupWindows.Dialog;
-using FenmeVex.ViewModel.ViewData;
 using UICommons.Base;
 using VellaLix.Service;
 using VellaLix.Service.GalvelioService.Enhancement;
@@ -44,11 +41,7 @@ using FenmeVex.View.Login;
 using VellaLix.Service.Types;
 using FenmeVex.View.Utils;
 using FenmeVex.View.Common;
-using VellaLix.Service.RestAPI.Types;
-using FenmeVex.View.PopupWindows.Dialog.RYY;
-using FenmeVex.View.Friends;
 using System.Windows.Navigation;
-using FenmeVex.View.WeldaRenUserCenter;
 
 #endregion
 

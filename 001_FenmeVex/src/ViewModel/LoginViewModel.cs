@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UICommons.Base;
-using UICommons.Model;
 using VellaLix.Service.RestAPI.Rx;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Wind = VellaLix.Type.WindowsMessage;
-using Galvelio = VellaLix.Type.Message;
 using ST = System.Threading;
 
 namespace FenmeVex.Controls.UserControl

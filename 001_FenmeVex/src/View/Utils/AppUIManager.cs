@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using log4net;
 using FenmeVex.Service;
-using FenmeVex.View.Utils.Common;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Utils;
 using VellaLix.Utils.Common;

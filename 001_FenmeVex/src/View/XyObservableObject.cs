@@ -1,0 +1,9 @@
+namespace FenmeVex.View
+{
+    /// <summary>
+    /// Base of the program's bindable models.
+    /// </summary>
+    public class XyObservableObject : GalaSoft.MvvmLight.ObservableObject
+    {
+    }
+}
