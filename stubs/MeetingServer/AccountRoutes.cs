@@ -129,6 +129,8 @@ namespace MeetingServer
             if (purpose == "register" && user != null) return Reply.Error(403, 2032, "phone already registered");
             if (purpose == "forgot" && user == null) return Reply.Error(403, 2036, "phone not registered");
             Data.VerifyCodes[phone] = new VerifyCode { code = NewDigits(6), expiresAt = DateTime.Now.AddMinutes(5) };
+            // The SMS the code would go out in, shown on the console of a server run by hand.
+            Console.WriteLine("SMS to " + phone + ": " + Data.VerifyCodes[phone].code);
             return Reply.Ok();
         }
 
@@ -316,7 +318,10 @@ namespace MeetingServer
             if (person == null) return Reply.Error(400, 0, "no such person");
             string code = NewDigits(8);
             Data.ThirdCodes[code] = person;
-            return Reply.Ok(new { type = platform, code, person.personId, person.displayName });
+            // The launch link a real authorisation page sends the browser back to.
+            string link = "torrera-caplink://thridAuth?type=" + Uri.EscapeDataString(platform) + "&code=" + code
+                + "&personId=" + Uri.EscapeDataString(person.personId) + "&displayName=" + Uri.EscapeDataString(person.displayName ?? "");
+            return Reply.Ok(new { type = platform, code, person.personId, person.displayName, link });
         }
 
         private Reply ThirdLogin(Req r)
@@ -354,7 +359,8 @@ namespace MeetingServer
             if (enterprise == null || !enterprise.accounts.Contains(account)) return Reply.Error(403, 2018, "not a user of this enterprise");
             var token = new LoginToken { token = Guid.NewGuid().ToString("N"), path = "sso", account = account };
             Data.LoginTokens.Add(token);
-            return Reply.Ok(new { loginToken = token.token, loginPath = token.path });
+            string link = "torrera-caplink://login?loginToken=" + token.token + "&loginPath=" + token.path + "&type=login";
+            return Reply.Ok(new { loginToken = token.token, loginPath = token.path, link });
         }
     }
 }

@@ -161,7 +161,8 @@ namespace MeetingServer
 
         private Reply AnonymousCallInfo(Req r)
         {
-            Meeting meeting = Data.Meetings.FirstOrDefault(m => m.shareCode == r.Arg("code"));
+            // A guest joins with the invitation's share code or the meeting number.
+            Meeting meeting = Data.Meetings.FirstOrDefault(m => m.shareCode == r.Arg("code") || m.number == r.Arg("code"));
             if (meeting == null) return Reply.Error(400, 3903, "no meeting for this code");
             return Reply.Ok(CallInfo(meeting));
         }

@@ -63,9 +63,9 @@ namespace FenmeVex.Service
 
         public void OnReceiveLink(string url)
         {
-            // Rejects null, empty and wrong-prefix urls before anything is stored, so LinkUrl and
-            // Link keep their previous values.
-            if (string.IsNullOrEmpty(url) || !url.StartsWith("torrera-caplink"))
+            // Rejects null, empty and wrong-prefix urls (neither the public nor the private form)
+            // before anything is stored, so LinkUrl and Link keep their previous values.
+            if (string.IsNullOrEmpty(url) || !(url.StartsWith("torrera-caplink") || url.StartsWith("torrera-private-caplink")))
             {
                 Log.Warn("url is invalid:" + url);
                 return;

@@ -2033,6 +2033,11 @@ namespace FenmeVex.View
 			}
 		}
 
+		private void ForgotPwdPb_PasswordChanged(object sender, RoutedEventArgs e)
+		{
+			((LoginViewModel)DataContext).ForgotPassword = ForgotPwdPb.Password;
+		}
+
 		private void ShowForgotPwdBtn_OnClick(object sender, RoutedEventArgs e)
 		{
 			LoginViewModel viewModel = (LoginViewModel)DataContext;

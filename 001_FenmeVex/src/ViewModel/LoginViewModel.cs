@@ -1633,6 +1633,7 @@ namespace FenmeVex.ViewModel
                 itemInfo.autoLogin = userLoginInfo.AutoLogin;
                 itemInfo.storePassword = userLoginInfo.StorePassword;
                 itemInfo.accountType = userLoginInfo.AccountType;
+                itemInfo.date = userLoginInfo.LoginDate;
 
                 if (userLoginInfo.StorePassword)
                 {
@@ -2723,9 +2724,7 @@ namespace FenmeVex.ViewModel
             set
             {
                 remeberDomain = value;
-                // The raised name differs from the property name RemeberDomain, so bindings to
-                // RemeberDomain do not update.
-                RaisePropertyChanged("remeberDomain");
+                RaisePropertyChanged("RemeberDomain");
             }
         }
 
