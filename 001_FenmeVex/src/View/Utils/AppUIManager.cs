@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using log4net;
+using FenmeVex.Custom;
 using FenmeVex.Service;
 using FenmeVex.ViewModel.Data;
 using VellaLix.Utils;
@@ -255,6 +256,15 @@ namespace FenmeVex.View.Utils {
                     MainSmallLogo = Res.GetBitmapImage("imgTitleLogo");
                     ServiceProtocolName = Res.GetString("torreraProtol");
                     Copyright = Res.GetString("copyRight");
+                    // The "lanrira" and "weldaren" editions keep their branding in CustomAppControl.
+                    if (CustomAppControl.GetInstance().IsCustomApp())
+                    {
+                        BusinessName = CustomAppControl.GetInstance().GetBusinessName();
+                        LoginLogo = CustomAppControl.GetInstance().GetLoginLogo();
+                        SplashLogo = CustomAppControl.GetInstance().GetSplashLogo();
+                        MainSmallLogo = CustomAppControl.GetInstance().GetMainLogo();
+                        Copyright = CustomAppControl.GetInstance().GetCopyrightInfo();
+                    }
                     break;
             }
         }
