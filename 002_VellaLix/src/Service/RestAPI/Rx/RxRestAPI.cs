@@ -64,9 +64,7 @@ namespace VellaLix.Service.RestAPI.Rx
 
         private static RxHttpResult<T> ToResult<T>(HttpResponse response, Func<string, T> parse)
         {
-            RestAPIResults code = StatusMapper != null ? StatusMapper(response)
-                : response == null ? RestAPIResults.NoResponse
-                : response.Code >= 200 && response.Code < 300 ? RestAPIResults.NoError : RestAPIResults.ServerError;
+            RestAPIResults code = StatusMapper(response);
             string body = response != null && response.hasData() ? Encoding.UTF8.GetString(response.Data) : null;
             if (code != RestAPIResults.NoError)
                 return new RxHttpResult<T>(code, body);
