@@ -25,6 +25,7 @@ namespace MeetingServer
             On("GET", "call/baseinfo", r => Reply.Ok(new { callUri = r.Session.UserId + "@" + CallDomain }), true);
             On("GET", "contact/version", r => Reply.Ok(new { version = Data.ContactVersion }), true);
             On("GET", "config/server", r => Reply.Ok(Data.ServerConfig), true);
+            On("GET", "config/default", r => Reply.Ok(new { displayNameSupportCharacters = Data.DisplayNameSupportCharacters }));
             On("GET", "config/multi", r => Reply.Ok(new { account = r.Query["account"], enhancedPasswordPolicy = Data.EnhancedPasswordPolicy }), true);
             On("GET", "device/config", r => Reply.Ok(Data.DeviceConfig), true);
             On("GET", "device/list", r => Reply.Ok(Data.Devices.Where(d => d.userId == r.Session.UserId).ToList()), true);
@@ -66,7 +67,7 @@ namespace MeetingServer
                 if (user.pendingStep != "password")
                 {
                     user.pendingStep = "code";
-                    return Reply.Error(403, 2043, "two-step verification: send a code");
+                    return new Reply { Status = 403, Body = new { errorCode = 2043, userMessage = "two-step verification: send a code", detail = new { account = user.phone } } };
                 }
                 user.pendingStep = null;
             }

@@ -21,6 +21,8 @@ namespace MeetingServer
         public string ContactVersion = "1";
         /// <summary>Sent to a client that asks for the server's SDK configuration.</summary>
         public string ServerConfig = "{}";
+        /// <summary>The characters besides letters, digits and spaces that a display name may hold.</summary>
+        public string DisplayNameSupportCharacters = "";
         /// <summary>Sent to a client that asks for its device's media configuration.</summary>
         public string DeviceConfig = "{}";
         [JsonIgnore] public List<Session> Sessions = new List<Session>();
@@ -33,11 +35,11 @@ namespace MeetingServer
 
         public long NewId() => NextId++;
 
-        /// <summary>A user by account name, phone ("+86-13800001111") or email.</summary>
+        /// <summary>A user by account name, phone ("+86-13800001111", or without its country code) or email.</summary>
         public User FindUser(string account)
         {
             if (string.IsNullOrEmpty(account)) return null;
-            return Users.FirstOrDefault(u => u.account == account || u.phone == account || u.email == account);
+            return Users.FirstOrDefault(u => u.account == account || u.phone == account || u.phone?.Substring(u.phone.IndexOf('-') + 1) == account || u.email == account);
         }
 
         public User UserOf(Session session) => session == null ? null : Users.FirstOrDefault(u => u.id == session.UserId);

@@ -207,7 +207,9 @@ namespace FenmeVex.Tests
             string phone = "+86-13600004444";
             AddUser("fay", "Pw#654321", u => { u.phone = phone; u.twoStepVerify = true; });
             service.restLogin("fay", "Pw#654321", null);
-            Assert.Equal(RestAPIResults.E_TWOSTEP_VERIFY_CODE, Result("login"));
+            var (refused, error) = Wait("login");
+            Assert.Equal(RestAPIResults.E_TWOSTEP_VERIFY_CODE, refused);
+            Assert.Equal(phone, ((ErrorResponse)error).detail.account);
             service.restAnonymousVerficationCode(phone, false);
             Assert.Equal(RestAPIResults.NoError, Result("anonymousCode"));
             service.restVerifyCodeLogin(phone, server.Data.LastCode(phone), "");

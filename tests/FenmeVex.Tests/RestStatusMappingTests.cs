@@ -34,6 +34,10 @@ namespace FenmeVex.Tests
             Assert.Equal(RestAPIResults.E_403_2030_PhoneNumberError, api.GetRestResponseStatusCode(Response(403, "{\"errorCode\":2030}")));
             Assert.Equal(RestAPIResults.E_400_Error, api.GetRestResponseStatusCode(Response(400)));
             Assert.Equal(RestAPIResults.E_403_UserPasswordError, api.GetRestResponseStatusCode(Response(403, "{\"errorCode\":1}")));
+            // Distinct results keep distinct values, so the views tell them apart.
+            Assert.NotEqual(RestAPIResults.E_400_2034_ActivationCodeError, api.GetRestResponseStatusCode(Response(403, "{\"errorCode\":2043}")));
+            Assert.NotEqual(RestAPIResults.DEP_CONF_STORAGE_EXCEED, api.GetRestResponseStatusCode(Response(403, "{\"errorCode\":2001}")));
+            Assert.NotEqual(RestAPIResults.E_CHARACTER_ILLEGAL, api.GetRestResponseStatusCode(Response(403, "{\"errorCode\":2018}")));
         }
 
         [Fact]
@@ -48,6 +52,7 @@ namespace FenmeVex.Tests
         {
             Assert.Equal(RestAPIResults.E_410_VersionTooLow, api.GetRestResponseStatusCode(Response(410)));
             Assert.Equal(RestAPIResults.E_500_1000010_REGIST_NOT_SUPPORT, api.GetRestResponseStatusCode(Response(500, "{\"errorCode\":1000010}")));
+            Assert.NotEqual(api.GetRestResponseStatusCode(Response(401)), api.GetRestResponseStatusCode(Response(500, "{\"errorCode\":1000010}")));
             Assert.Equal(RestAPIResults.ServerError, api.GetRestResponseStatusCode(Response(500, "{\"errorCode\":7}")));
             Assert.Equal(RestAPIResults.ServerError, api.GetRestResponseStatusCode(Response(404)));
         }

@@ -1157,10 +1157,10 @@ namespace FenmeVex.ViewModel
             else
             {
                 //oauth two step verify
-                RestAPIExecptionResponse execptionResponse = null;
+                RestAPIExecptionResponse execptionResponse = resp as ErrorResponse;
                 HttpResponse httpResponse = resp as HttpResponse;
 
-                ErrorResponse sixDeminResp = null;
+                ErrorResponse sixDeminResp = resp as ErrorResponse;
                 if (httpResponse != null)
                 {
                     // The body is decoded once as ErrorResponse, because a 2101 error code is

@@ -90,9 +90,8 @@ namespace VellaLix.Module.RestAPI
         public LoginResponse data { get; set; }
     }
 
-    public class ErrorResponse
+    public class ErrorResponse : RestAPIExecptionResponse
     {
-        public int errorCode { get; set; }
         public string userMessage { get; set; }
     }
 
