@@ -57,7 +57,8 @@ namespace FenmeVex
             // The saved QR-login config picks the first page; the saved accounts fill the history.
             viewModel.updateQRloginConfig(JsonUtil.toObject<DBQRloginConfig>(core.dbGetQRloginConfig()));
             core.dbGetLoginUser(string.Empty);
-            if (!AccountService.GetService().AnonymousLogin)
+            // A launch link's own login (token or third-party) runs instead of the remembered one.
+            if (!AccountService.GetService().AnonymousLogin && !AppService.GetService().IsTokenLogin() && !AppService.GetService().IsThirdAuthLink())
             {
                 AppUIState.getIntance().mActionAutoLogin = () => viewModel.triggerAutoLogin();
             }
@@ -132,7 +133,8 @@ namespace FenmeVex
 
         /// <summary>
         /// An anonymous login goes on to the meeting's call information; any other login result
-        /// goes to both login handlers.
+        /// goes to both login handlers, and a code login that verified the phone of a meeting join
+        /// then goes on to that meeting the same way.
         /// </summary>
         private static void OnLoginResult(LoginWindow window, LoginViewModel viewModel, RestAPIResults result, object resp)
         {
@@ -148,8 +150,14 @@ namespace FenmeVex
                 return;
             }
             window.HideLoading();
+            string joinNumber = viewModel.AnonymousNumber;
             AccountService.GetService().IsLoginSuccessed = viewModel.onLoginResult(result, resp);
             window.onLoginResult(result);
+            if (result == RestAPIResults.NoError && AppUIState.getIntance().AnonymousPhoneCall && viewModel.RealLoginMode == LoginType.AnonymousVerifyCodeLogin)
+            {
+                AppUIState.getIntance().AnonymousPhoneCall = false;
+                GalvelioServiceFactory.getRestAPI().anonymousCallInfo(joinNumber);
+            }
         }
 
         /// <summary>The meeting an anonymous user joins: its call window, or the failure.</summary>

@@ -83,6 +83,15 @@ namespace FenmeVex.Tests
             service.restLogin("alice", "Secret#12", replay);
             Assert.Equal(key, LoggedIn().securityKey);
             Assert.Equal(sessions, server.Data.Sessions.Count);
+
+            // A code login by another user, saved under the name still in the account box, leaves alice's session alone.
+            AddUser("ann", "Pw#000000", u => u.phone = "+86-13900000000");
+            service.restAnonymousVerficationCode("+86-13900000000", false);
+            Assert.Equal(RestAPIResults.NoError, Result("anonymousCode"));
+            service.restVerifyCodeLogin("+86-13900000000", server.Data.LastCode("+86-13900000000"), "");
+            LoggedIn();
+            service.dbUpdateLoginUser(new DBLoginUserInfo { userID = "alice", password = pwd, storePassword = true, autoLogin = true });
+            Assert.Equal(key, PasswordProtection.unprotect(JsonUtil.toObject<LoginResponse>(service.getUserAutoLoginInfo("alice", pwd).loginResponseInfo).securityKey));
         }
 
         [Fact]
@@ -257,7 +266,11 @@ namespace FenmeVex.Tests
             var sso = JObject.Parse(Api(found.returnUrl + "&account=hal"));
             service.LXLogin((string)sso["loginToken"], (string)sso["loginPath"]);
             LoggedIn();
-            Assert.Equal("HAL", ((DBLoginUserInfo)Wait("loginUser").data).userID);
+            var entry = (DBLoginUserInfo)Wait("loginUser").data;
+            Assert.Equal("HAL", entry.userID);
+            // Saved as the view saves a token login, its session is kept for the next auto-login.
+            service.dbUpdateLoginUser(new DBLoginUserInfo { userID = "HAL", password = entry.password, storePassword = true, autoLogin = true, accountType = 1 });
+            Assert.NotNull(service.getUserAutoLoginInfo("HAL", entry.password));
 
             service.dbUpdateEnterpriseDomain(new DBEnterpriseDomain("corp", true));
             Assert.True(service.getEnterpriseDomain().RememberDomain);

@@ -16,6 +16,9 @@ namespace FenmeVex.Tests
             Assert.True(app.IsPubJoinMeetingLink());
             Assert.False(app.IsTokenLogin() || app.IsThirdAuthLink() || app.IsPriLink());
             Assert.Equal("900100", StringHandle.AnalysisCommon(app.LinkUrl, "code="));
+            // A display name is decoded only when it is Base64 of readable text.
+            Assert.False(StringHelper.IsBase64Encode("Anna"));
+            Assert.True(StringHelper.IsBase64Encode("RXZl"));
 
             app.OnReceiveLink("torrera-private-caplink://JoinMeeting?code=900200");
             Assert.True(app.IsPriJoinMeetingLink());

@@ -99,15 +99,17 @@ namespace VellaLix.Service.GalvelioService
         }
 
         /// <summary>
-        /// Saves the account. The first account saved after a new login is the one that login was
-        /// for: with auto-login and a stored password, the login is saved for it too, found later
-        /// by the account and its protected password (getUserAutoLoginInfo).
+        /// Saves the account. When the first account saved after a new login is the one that
+        /// logged in (its name is the login's identity, or, for a token or QR entry, its password
+        /// is the user id), with auto-login and a stored password, the login is saved for it too,
+        /// found later by the account and its protected password (getUserAutoLoginInfo).
         /// </summary>
         public void dbUpdateLoginUser(DBLoginUserInfo user)
         {
             mDbMgr.dbUpdateLoginUser(user);
             LoginResponse login = System.Threading.Interlocked.Exchange(ref mFreshLogin, null);
-            if (login != null && user.autoLogin && user.storePassword)
+            if (login != null && user.autoLogin && user.storePassword
+                && (user.userID == login.indentity || user.password == PasswordProtection.protect(login.userProfile?.userId)))
             {
                 var saved = JsonUtil.toObject<LoginResponse>(JsonUtil.toJson(login));
                 saved.securityKey = PasswordProtection.protect(saved.securityKey);
