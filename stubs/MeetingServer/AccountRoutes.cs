@@ -155,7 +155,7 @@ namespace MeetingServer
                 if (user.pendingStep != "code")
                 {
                     user.pendingStep = "password";
-                    return new Reply { Status = 403, Body = new { errorCode = 2043, userMessage = "two-step verification: enter the password", detail = new { account = phone } } };
+                    return Reply.Error(403, 2043, "two-step verification: enter the password", phone);
                 }
                 user.pendingStep = null;
             }

@@ -67,7 +67,7 @@ namespace MeetingServer
                 if (user.pendingStep != "password")
                 {
                     user.pendingStep = "code";
-                    return new Reply { Status = 403, Body = new { errorCode = 2043, userMessage = "two-step verification: send a code", detail = new { account = user.phone } } };
+                    return Reply.Error(403, 2043, "two-step verification: send a code", user.phone);
                 }
                 user.pendingStep = null;
             }

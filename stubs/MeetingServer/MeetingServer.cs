@@ -25,6 +25,10 @@ namespace MeetingServer
         /// <summary>A refusal with the server's errorCode in the body, as the client maps it.</summary>
         public static Reply Error(int status, int errorCode, string message = null) =>
             new Reply { Status = status, Body = new { errorCode, userMessage = message ?? "error " + errorCode } };
+
+        /// <summary>A refusal whose body also names the account it is about.</summary>
+        public static Reply Error(int status, int errorCode, string message, string account) =>
+            new Reply { Status = status, Body = new { errorCode, userMessage = message, detail = new { account } } };
     }
 
     /// <summary>One request as the handlers see it.</summary>
