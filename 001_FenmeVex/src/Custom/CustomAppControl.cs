@@ -160,9 +160,7 @@ namespace FenmeVex.Custom
         public string GetCopyrightInfo()
         {
             string copyright = string.Empty;
-            // This calls Equals on the key itself, so a null key throws NullReferenceException
-            // here. The other lookups just fall through to their default.
-            if (VersionUtil.CustomerizedKey.Equals("lanrira"))
+            if ("lanrira".Equals(VersionUtil.CustomerizedKey))
             {
                 copyright = GetString("custom_lanrira_copyright");
             }

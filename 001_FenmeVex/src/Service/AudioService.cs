@@ -34,11 +34,11 @@ namespace FenmeVex.Service
 
         private AudioService()
         {
-            // Each DRC gain notification is handed to the dispatcher, so SetAudioInDRCParam runs
-            // on the UI thread.
+            // Each DRC gain notification, raised on the SDK's own thread, is handed to the
+            // application's dispatcher, so SetAudioInDRCParam runs on the UI thread.
             GalvelioServiceFactory.getGalvelioService().AccessEvents().OnInDRCNotify += (notify) =>
             {
-                Observable.Return(notify.gain).ObserveOnDispatcher().XySubscribe(SetAudioInDRCParam);
+                Observable.Return(notify.gain).ObserveOn(Application.Current.Dispatcher).XySubscribe(SetAudioInDRCParam);
             };
         }
         #endregion

@@ -246,7 +246,6 @@ namespace FenmeVex.View
 			myPopup = AppUtils.FindChild<Popup>(this, "Popup").FirstOrDefault();
 			Window window = Window.GetWindow(obj);
 			if (window != null)
-				window.LocationChanged += delegate (object senderr, EventArgs args)
 				{
 					if (myPopup != null)
 					{
@@ -258,7 +257,7 @@ namespace FenmeVex.View
 						myPopup.HorizontalOffset = offset + 1;
 						myPopup.HorizontalOffset = offset;
 					}
-				};
+				}
 		}
 
 		/// <summary>
@@ -488,10 +487,10 @@ namespace FenmeVex.View
 			log.Info("---jdoe---: AnonymousCallNotify");
 
 			string serveraddr = StringHandle.AnalysisCommon(AccountService.GetService().AnonymousFulllStr, "addr=");
-			if (serveraddr != null && serveraddr.Length > 0)
+			if (StringHelper.IsBase64Encode(serveraddr))
 			{
-				// The addr parameter holds Base64 of UTF-8 text. The decoded string is saved as
-				// the server address before any login is attempted.
+				// The addr parameter holds Base64 of UTF-8 text; one that is not is ignored. The
+				// decoded string is saved as the server address before any login is attempted.
 				var bytes = System.Convert.FromBase64String(serveraddr);
 				var utf8 = new UTF8Encoding(false);
 				var serverip = utf8.GetString(bytes);
@@ -1159,7 +1158,7 @@ namespace FenmeVex.View
 
 		private void Step3CompleteBtn_Click(object sender, RoutedEventArgs e)
 		{
-			tbRegisterNameErrorHint.Text = tbRegisterNameErrorHint.Text.Trim();
+			tbRegisterName.Text = tbRegisterName.Text.Trim();
 			// A register name fails when it is empty or contains any of the characters also
 			// rejected for anonymous names.
 			if (Regex.IsMatch(tbRegisterName.Text, @"[\;\:\,\=\-\(\)\@\#*\\\r\n\t\]\[\}\{]+") || (0 >= tbRegisterName.Text.Length))
@@ -1446,8 +1445,9 @@ namespace FenmeVex.View
 
 		private void CheckQRcodeInfo()
 		{
-			// Each call creates a new timer and replaces the static field. The static field means
-			// the timer is shared by every LoginWindow instance.
+			// Each call stops the running timer and replaces the static field with a new one. The
+			// static field means the timer is shared by every LoginWindow instance.
+			timer?.Stop();
 			timer = new DispatcherTimer();
 			// The expiry check runs every 5 s, so a code is found stale up to 5 s after its limit
 			// passes.

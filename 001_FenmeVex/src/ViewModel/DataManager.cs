@@ -1385,7 +1385,7 @@ namespace FenmeVex.ViewModel
             set
             {
                 mPasswordFormatErrorHint = value;
-                RaisePropertyChanged("mPasswordFormatErrorHint");
+                RaisePropertyChanged("PasswordFormatErrorHint");
             }
         }
 
@@ -2957,7 +2957,7 @@ namespace FenmeVex.ViewModel
             set
             {
                 softwareCloudVersion = value;
-                RaisePropertyChanged("softwareCloudVersion");
+                RaisePropertyChanged("SoftWareVersion");
             }
         }
 
@@ -3469,6 +3469,11 @@ namespace FenmeVex.ViewModel
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
+                // After logout the history is null and there is nothing to filter.
+                if (CallHistoryInfo == null)
+                {
+                    return;
+                }
                 // An empty filter restores every item, applying the same service-number rules as
                 // CallHistoryInfo.
                 if (string.IsNullOrEmpty(tempNumber))
@@ -3578,7 +3583,7 @@ namespace FenmeVex.ViewModel
                     // Any existing entry for the user's own room is pulled out so it can be
                     // reinserted at the top. When there is none, a placeholder with a first-join
                     // button is built from the room data.
-                    var pro = lstHistroy.Where(r => r.number == AppUIState.getIntance().CloudMeetingRoom.meetingNumber)?.FirstOrDefault();
+                    var pro = lstHistroy.Where(r => r.number == AppUIState.getIntance().CloudMeetingRoom?.meetingNumber)?.FirstOrDefault();
                     if (pro != null)
                     {
                         lstHistroy.Remove(pro);
@@ -3868,14 +3873,16 @@ namespace FenmeVex.ViewModel
                 // defaultBoder is the pixel size of each module. Example: a 25-module code at 20
                 // gives a 500 px image plus the quiet zone. The background is transparent and the
                 // modules are drawn in the fixed dark color.
-                Bitmap bitmap = qrCode.GetGraphic(defaultBoder, posColor, System.Drawing.Color.Transparent, drawQuietZone);
-
                 MemoryStream stream = new MemoryStream();
-                bitmap.Save(stream, ImageFormat.Png);
+                using (Bitmap bitmap = qrCode.GetGraphic(defaultBoder, posColor, System.Drawing.Color.Transparent, drawQuietZone))
+                {
+                    bitmap.Save(stream, ImageFormat.Png);
+                }
 
                 ImageSourceConverter converter = new ImageSourceConverter();
-                // The PNG is converted from the memory stream. Any failure is logged and null is
-                // returned, so callers must accept a null image.
+                // The PNG is converted from the memory stream, which stays open because the image
+                // may read it on demand. Any failure is logged and null is returned, so callers
+                // must accept a null image.
                 return (ImageSource)converter.ConvertFrom(stream);
             }
             catch (Exception e)

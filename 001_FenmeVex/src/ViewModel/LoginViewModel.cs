@@ -411,7 +411,7 @@ namespace FenmeVex.ViewModel
                 {
                     log.Info("auto login for ScanLoginMode");
 
-                    log.Info("auto scan login data:" + JsonUtil.toJson(qrAutoconfig.tickets));
+                    log.Info("auto scan login data: tickets " + (qrAutoconfig.tickets != null ? "stored" : "missing"));
 
                     if (qrAutoconfig.tickets != null)
                     {
@@ -1161,7 +1161,7 @@ namespace FenmeVex.ViewModel
                 HttpResponse httpResponse = resp as HttpResponse;
 
                 ErrorResponse sixDeminResp = resp as ErrorResponse;
-                if (httpResponse != null)
+                if (httpResponse != null && httpResponse.hasData())
                 {
                     // The body is decoded once as ErrorResponse, because a 2101 error code is
                     // detected only from the body and not from err.
@@ -1665,11 +1665,11 @@ namespace FenmeVex.ViewModel
             }
         }
         /// <summary>
-        /// Elapsed is raised on a thread-pool thread, not on the dispatcher.
+        /// Elapsed is raised on a thread-pool thread, so the state is set on the dispatcher.
         /// </summary>
         private void OnTimedFailureCleanEvent(object source, ElapsedEventArgs e)
         {
-            LoginState = ELoginState.E_LOGIN_INIT;
+            Application.Current.Dispatcher.BeginInvoke(new Action(() => LoginState = ELoginState.E_LOGIN_INIT));
         }
         private void stopFailureStartTimer()
         {
@@ -2332,7 +2332,7 @@ namespace FenmeVex.ViewModel
 
         /// <summary>
         /// Reads type, code, personId and displayName from the callback URL and sends a third-party
-        /// login. If parsing throws, nvc keeps its previous value, or is null.
+        /// login. If parsing throws, the login fails and nothing is sent.
         /// </summary>
         public void ThirdLogin(string url)
         {
@@ -2348,6 +2348,8 @@ namespace FenmeVex.ViewModel
             catch (Exception)
             {
                 log.Error("ThirdLogin---------- parseUrl error - url : " + url);
+                LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
+                return;
             }
             var authtype = string.Empty;
             var code = string.Empty;
@@ -2940,8 +2942,8 @@ namespace FenmeVex.ViewModel
                     codeStatus = value;
                     RaisePropertyChanged("VerifyCodeStatus");
 
-                    // Starting to send a code runs a 60 s countdown. A new handler is attached on
-                    // each start, and it is never detached.
+                    // Starting to send a code runs a 60 s countdown. A timer still running is reused,
+                    // so each timer gets its one handler when it is created.
                     if (codeStatus == VerifyCodeStatus.StartSending)
                     {
                         if (verifyCodetimer == null || !verifyCodetimer.IsEnabled)
@@ -2950,23 +2952,22 @@ namespace FenmeVex.ViewModel
                             {
                                 Interval = TimeSpan.FromSeconds(1),
                             };
+                            verifyCodetimer.Tick += (sender, args) =>
+                            {
+                                VerifyCodeTimerCount--;
+                                GainString();
+
+                                if (VerifyCodeTimerCount <= 0)
+                                {
+                                    VerifyTimerInit();
+                                }
+                            };
                         }
 
                         VerifyCodeTimerCount = 60;
 
                         GainString();
                         verifyCodetimer.Start();
-
-                        verifyCodetimer.Tick += (sender, args) =>
-                        {
-                            VerifyCodeTimerCount--;
-                            GainString();
-
-                            if (VerifyCodeTimerCount <= 0)
-                            {
-                                VerifyTimerInit();
-                            }
-                        };
                     }
                 }
             }

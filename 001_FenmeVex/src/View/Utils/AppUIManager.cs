@@ -439,7 +439,7 @@ namespace FenmeVex.View.Utils {
         
         public static bool IsShowService188() {
             var isInternalNewPartition = DatabaseService.GetService().AddressInfo?.isUserAssignDomain??false;
-            var isNormal = !isInternalNewPartition && !IsCustomApp() && DatabaseService.GetService().AddressInfo.mServerAddress == "cloud.vendor.example";
+            var isNormal = !isInternalNewPartition && !IsCustomApp() && DatabaseService.GetService().AddressInfo?.mServerAddress == "cloud.vendor.example";
 
             if (!isNormal) {
                 return false;
