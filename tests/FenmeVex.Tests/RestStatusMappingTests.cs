@@ -45,6 +45,9 @@ namespace FenmeVex.Tests
         {
             Assert.Equal(RestAPIResults.E_401_InvalidConfPassword, api.GetRestResponseStatusCode(Response(401)));
             Assert.Equal(1, callbacks.Unauthorized);
+            // A body that is not JSON still signs the user out.
+            Assert.Equal(RestAPIResults.E_401_InvalidConfPassword, api.GetRestResponseStatusCode(Response(401, "<html>")));
+            Assert.Equal(2, callbacks.Unauthorized);
         }
 
         [Fact]

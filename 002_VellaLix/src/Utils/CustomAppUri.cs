@@ -25,7 +25,10 @@ namespace VellaLix.Utils
             {
                 lock (obj)
                 {
-                    instance = new CustomAppUri();
+                    if (instance == null)
+                    {
+                        instance = new CustomAppUri();
+                    }
                 }
             }
             return instance;

@@ -83,12 +83,17 @@ namespace VellaLix.Module.RestAPI
                 log.Info("SysInfo: Model       = " + SysInfoUtil.getModel());
 
                 //操作系统
-                ManagementClass mc = new ManagementClass("Win32_OperatingSystem");
-                ManagementObjectCollection moc = mc.GetInstances();
-                foreach (ManagementObject mo in moc)
+                using (ManagementClass mc = new ManagementClass("Win32_OperatingSystem"))
+                using (ManagementObjectCollection moc = mc.GetInstances())
                 {
-                    log.Info("SysInfo: OS Caption  = " + mo.Properties["Caption"].Value?.ToString());
-                    log.Info("SysInfo: OS Version  = " + mo.Properties["Version"].Value?.ToString());
+                    foreach (ManagementObject mo in moc)
+                    {
+                        using (mo)
+                        {
+                            log.Info("SysInfo: OS Caption  = " + mo.Properties["Caption"].Value?.ToString());
+                            log.Info("SysInfo: OS Version  = " + mo.Properties["Version"].Value?.ToString());
+                        }
+                    }
                 }
 
                 //CPU
@@ -160,7 +165,11 @@ namespace VellaLix.Module.RestAPI
                 catch (Exception e)
                 {
                     log.Info("GetRestResponseStatusCode exception : " + e.ToString());
-                    return RestAPIResults.ServerError;
+                    // A 401 signs the user out whatever its body holds.
+                    if (responseCode != 401)
+                    {
+                        return RestAPIResults.ServerError;
+                    }
                 }
             }
 
@@ -619,9 +628,8 @@ namespace VellaLix.Module.RestAPI
             // The security key and user id must be stored on the URIs before the follow-up
             // requests below, because those requests are built from mUris.
             mUris.mSecureKey = Response.securityKey;
-            // userProfile is dereferenced here before the null check below, so a response
-            // with no profile throws and ends as ServerError.
-            mUris.userid = Response.userProfile.id;
+            // A response with no profile leaves no user id.
+            mUris.userid = Response.userProfile?.id ?? -1;
             mProvision.deviceId = Response.userDevice.id;
             var userp = Response.userProfile;
             if (userp != null)
