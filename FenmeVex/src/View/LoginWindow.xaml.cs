@@ -40,7 +40,6 @@ using VellaLix.Module;
 using FenmeVex.View.Login;
 using VellaLix.Service.Types;
 using FenmeVex.View.Utils;
-using FenmeVex.View.Common;
 using System.Windows.Navigation;
 
 #endregion
@@ -240,11 +239,10 @@ namespace FenmeVex.View
 
 		private void LoginWindow_LocationChanged(object sender, EventArgs e)
 		{
-			DependencyObject obj = this.comboUserHistory as DependencyObject;
 			// The popup is looked up on each move because it exists only once the combo box
 			// template has been applied.
 			myPopup = AppUtils.FindChild<Popup>(this, "Popup").FirstOrDefault();
-			Window window = Window.GetWindow(obj);
+			Window window = Window.GetWindow(comboUserHistory);
 			if (window != null)
 				{
 					if (myPopup != null)
@@ -482,8 +480,6 @@ namespace FenmeVex.View
 
 		public bool AnonymousCallNotify()
 		{
-			bool isparsedDataSucced = false;
-
 			log.Info("---jdoe---: AnonymousCallNotify");
 
 			string serveraddr = StringHandle.AnalysisCommon(AccountService.GetService().AnonymousFulllStr, "addr=");
@@ -545,8 +541,7 @@ namespace FenmeVex.View
 			// the name from there, not from the view model.
 			DisplayNameTB.Text = ((LoginViewModel)DataContext).AnonymousName;
 			AnonymousCall_Click(null, null);
-			isparsedDataSucced = true;
-			return isparsedDataSucced;
+			return true;
 		}
 
 		public void InitLoginWindow()
@@ -714,8 +709,7 @@ namespace FenmeVex.View
 		public void NormalLogin_Click(object sender, RoutedEventArgs e)
 		{
 			LoginViewModel viewModel = (LoginViewModel)DataContext;
-			LoginType loginMode = viewModel.RealLoginMode;
-			if (loginMode == LoginType.AccountVerifyCodeLogin)
+			if (viewModel.RealLoginMode == LoginType.AccountVerifyCodeLogin)
 			{
 				viewModel.RealLoginMode = LoginType.AccountVerifyCodeLogin;
 				PhoneVerifyCodeLogin();
@@ -889,9 +883,9 @@ namespace FenmeVex.View
 		public void onRestChangedPasswordResult(RestAPIResults result)
 		{
 			LoginViewModel viewModel = (LoginViewModel)DataContext;
-			// ResetPwdSource 1 marks the reset-password flow, set by ResetAction at 1841. Any
-			// other value is treated as the register flow.
-			if (viewModel.ResetPwdSource == 1)
+			// ResetPwdSourcePwdPolicy marks the reset-password flow, set by the reset window's
+			// ResetAction. Any other value is treated as the register flow.
+			if (viewModel.ResetPwdSource == LoginViewModel.ResetPwdSourcePwdPolicy)
 			{
 				if (result == RestAPIResults.E_OK)
 				{
@@ -1116,13 +1110,13 @@ namespace FenmeVex.View
 			tbEmailInputErrorHint.Visibility = Visibility.Collapsed;
 
 			//加入会议相关显示
-			LoginViewModel tmpViewModel = (LoginViewModel)DataContext;
-			tmpViewModel.JoinMeetingVisible = AppUIManager.GetManager().LoginJoinMeetingVisible;
-			tmpViewModel.OtherLoginVisible = AppUIManager.GetManager().OtherLoginVisible;
+			LoginViewModel viewModel = (LoginViewModel)DataContext;
+			viewModel.JoinMeetingVisible = AppUIManager.GetManager().LoginJoinMeetingVisible;
+			viewModel.OtherLoginVisible = AppUIManager.GetManager().OtherLoginVisible;
 
 			// The divider between "other login" and "join meeting" is shown only when both are
 			// visible.
-			tmpViewModel.OtherLoginJoinMeetingDividerVisible = (tmpViewModel.JoinMeetingVisible != Visibility.Collapsed && tmpViewModel.OtherLoginVisible != Visibility.Collapsed) ? Visibility.Visible : Visibility.Collapsed;
+			viewModel.OtherLoginJoinMeetingDividerVisible = (viewModel.JoinMeetingVisible != Visibility.Collapsed && viewModel.OtherLoginVisible != Visibility.Collapsed) ? Visibility.Visible : Visibility.Collapsed;
 
 			((LoginViewModel)DataContext).RegisterInfoClear();
 
@@ -1195,9 +1189,7 @@ namespace FenmeVex.View
 
 		private void ResetPasswordBtn_Click(object sender, RoutedEventArgs e)
 		{
-			bool isMatch;
-
-			isMatch = Regex.IsMatch(tbRegisterVerificationCode.Text, @"^[0-9]\d*$");
+			bool isMatch = Regex.IsMatch(tbRegisterVerificationCode.Text, @"^[0-9]\d*$");
 			if ((0 >= tbRegisterVerificationCode.Text.Length) || !isMatch)
 			{
 				tbVerificationCodeInputErrorHint.Visibility = Visibility.Visible;
@@ -1269,9 +1261,9 @@ namespace FenmeVex.View
 			}
 			// When UpdateCurrentUsersInfo returns false, auto login is turned on for the account
 			// that was typed.
-			bool empty = ((LoginViewModel)DataContext).UpdateCurrentUsersInfo(comboUserHistory.Text);
+			bool userFound = ((LoginViewModel)DataContext).UpdateCurrentUsersInfo(comboUserHistory.Text);
 
-			if (!empty)
+			if (!userFound)
 			{
 				((LoginViewModel)DataContext).IsAutoLogin = true;
 			}
@@ -1398,12 +1390,12 @@ namespace FenmeVex.View
 			gridAnonymousConference.Visibility = Visibility.Visible;
 			AccountModeButton.Visibility = Visibility.Collapsed;
 			QRcodeModeButton.Visibility = Visibility.Collapsed;
-			LoginViewModel tmpViewModel = (LoginViewModel)DataContext;
-			tmpViewModel.JoinMeetingVisible = Visibility.Collapsed;
-			tmpViewModel.OtherLoginVisible = Visibility.Collapsed;
-			tmpViewModel.OtherLoginJoinMeetingDividerVisible = Visibility.Collapsed;
+			LoginViewModel viewModel = (LoginViewModel)DataContext;
+			viewModel.JoinMeetingVisible = Visibility.Collapsed;
+			viewModel.OtherLoginVisible = Visibility.Collapsed;
+			viewModel.OtherLoginJoinMeetingDividerVisible = Visibility.Collapsed;
 
-			tmpViewModel.RegisterAccountVisible = AppUIManager.GetManager().RegisterVisible;
+			viewModel.RegisterAccountVisible = AppUIManager.GetManager().RegisterVisible;
 			Keyboard.ClearFocus();
 			InitErrorCodeStatus();
 		}
@@ -1422,19 +1414,19 @@ namespace FenmeVex.View
 		private void QRCodeTimer_Tick(object s, EventArgs arg)
 		{
 			LoginViewModel viewModel = (LoginViewModel)DataContext;
-			VellaLix.Module.RestAPI.LoginQRInfo QRCodeInfo = viewModel?.LoginQRCodeInfo;
-			if (QRCodeInfo != null)
+			LoginQRInfo qrCodeInfo = viewModel?.LoginQRCodeInfo;
+			if (qrCodeInfo != null)
 			{
-				// If storedTime is null, the span is null. The comparison at 1321 is then false
+				// If storedTime is null, the span is null. The comparison below is then false
 				// and the code is never marked stale.
-				double? spanTiming = (DateTime.Now - QRCodeInfo?.storedTime)?.TotalSeconds;
+				double? elapsedSeconds = (DateTime.Now - qrCodeInfo?.storedTime)?.TotalSeconds;
 				// Five seconds are taken off the QR code lifetime, so the code counts as expired
 				// slightly before the server's limit. Example: storeDuration 120 gives a limit of
 				// 115, so a code stored 116 s ago is marked stale. Lifetimes of 5 s or less are
 				// used unchanged.
-				long? duration = QRCodeInfo?.storeDuration - 5 > 0 ? QRCodeInfo?.storeDuration - 5 : QRCodeInfo?.storeDuration;
-				double? timeText = spanTiming - duration;
-				if (timeText > 0.0)
+				long? duration = qrCodeInfo?.storeDuration - 5 > 0 ? qrCodeInfo?.storeDuration - 5 : qrCodeInfo?.storeDuration;
+				double? secondsPastLimit = elapsedSeconds - duration;
+				if (secondsPastLimit > 0.0)
 				{
 					// Setting this to false makes Button_Click request a new QR code the next time
 					// QR mode is opened.
@@ -1638,14 +1630,13 @@ namespace FenmeVex.View
 
 		private void AnonymousPhoneCalll_Click(object sender, RoutedEventArgs e)
 		{
-			string domainmsg = string.Empty;
-			// When the name check fails, the returned message becomes the anonymous name. With an
-			// empty message the join stops here.
-			if (!AppUIState.getIntance().CheckString(DisplayNameTB.Text, out domainmsg))
+			// When the name check fails, the filtered name becomes the anonymous name. With an
+			// empty name the join stops here.
+			if (!AppUIState.getIntance().CheckString(DisplayNameTB.Text, out string checkedName))
 			{
 				ViewModelLocator.Instance.LoginVM.IsAnonymousNameChecked = false;
-				ViewModelLocator.Instance.LoginVM.AnonymousName = domainmsg;
-				if (string.IsNullOrWhiteSpace(domainmsg))
+				ViewModelLocator.Instance.LoginVM.AnonymousName = checkedName;
+				if (string.IsNullOrWhiteSpace(checkedName))
 					return;
 			}
 
@@ -1664,7 +1655,8 @@ namespace FenmeVex.View
 				CallService.GetService().InCallVideoMute = (bool)cbCameraControl.IsChecked;
 				CallService.GetService().InCallMicMute = (bool)cbMicControl.IsChecked;
 				// AnonymousPhoneCall is set only when the CMR allows anonymous calls. It decides
-				// at 1543 whether the SMS code is for joining or for logging in.
+				// in tbSendVerifyCdode_MouseLeftButtonUp whether the SMS code is for joining or for
+				// logging in.
 				AppUIState.getIntance().AnonymousPhoneCall = !AccountService.GetService().IsCmrNotSupportAnonymousCall;
 				AnonymousVerifyPhoneStep();
 			}
@@ -1741,15 +1733,14 @@ namespace FenmeVex.View
 			LoginViewModel viewModel = (LoginViewModel)DataContext;
 			if (result == RestAPIResults.E_OK)
 			{
-				((LoginViewModel)DataContext).HaveSendedVerifyCode = true;
-				((LoginViewModel)DataContext).VerifyCodeStatus = VerifyCodeStatus.StartSending;
-				string verifycodeSendSuccessfulStr = (string)Application.Current.TryFindResource("verifycodeSendSuccessful");
-				ShowToast(verifycodeSendSuccessfulStr);
+				viewModel.HaveSendedVerifyCode = true;
+				viewModel.VerifyCodeStatus = VerifyCodeStatus.StartSending;
+				ShowToast((string)Application.Current.TryFindResource("verifycodeSendSuccessful"));
 
 			}
 			else
 			{
-				((LoginViewModel)DataContext).onLoginResult(result);
+				viewModel.onLoginResult(result);
 			}
 		}
 
@@ -1804,8 +1795,8 @@ namespace FenmeVex.View
 			gridAnonymousConference.Visibility = Visibility.Collapsed;
 			gridNormalLogin.Visibility = Visibility.Collapsed;
 			gridMain.Visibility = Visibility.Collapsed;
-			LoginViewModel tmpViewModel = (LoginViewModel)DataContext;
-			tmpViewModel.RegisterAccountVisible = AppUIManager.GetManager().RegisterVisible;
+			LoginViewModel viewModel = (LoginViewModel)DataContext;
+			viewModel.RegisterAccountVisible = AppUIManager.GetManager().RegisterVisible;
 			InitErrorCodeStatus();
 		}
 
@@ -1924,12 +1915,12 @@ namespace FenmeVex.View
 			PageFrame.Visibility = Visibility.Visible;
 			// A new verify page is built for each visit, so its handlers are attached only to that
 			// instance.
-			PhoneCodeVerifyPage pp = new PhoneCodeVerifyPage();
+			PhoneCodeVerifyPage phoneCodePage = new PhoneCodeVerifyPage();
 			MoreMenuSp.Visibility = Visibility.Collapsed;
 			BtnMainMin1.Visibility = Visibility.Collapsed;
-			pp.BackTb.MouseLeftButtonDown += TwoStepVerifySmsCodeBackTb_MouseLeftButtonDown;
-			pp.LoginBtnClickedEvent += this.PhoneVerifyCodeLogin;
-			PageFrame.NavigationService.Navigate(pp);
+			phoneCodePage.BackTb.MouseLeftButtonDown += TwoStepVerifySmsCodeBackTb_MouseLeftButtonDown;
+			phoneCodePage.LoginBtnClickedEvent += this.PhoneVerifyCodeLogin;
+			PageFrame.NavigationService.Navigate(phoneCodePage);
 		}
 
 		private void TwoStepVerifySmsCodeBackTb_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -1949,12 +1940,12 @@ namespace FenmeVex.View
 			PageFrame.Visibility = Visibility.Visible;
 			MoreMenuSp.Visibility = Visibility.Collapsed;
 			BtnMainMin1.Visibility = Visibility.Collapsed;
-			PasswordVerifyPage pp = new PasswordVerifyPage();
-			pp.BackTb.MouseLeftButtonDown += TwoStepVerifyPwdBackTb_MouseLeftButtonDown;
+			PasswordVerifyPage passwordPage = new PasswordVerifyPage();
+			passwordPage.BackTb.MouseLeftButtonDown += TwoStepVerifyPwdBackTb_MouseLeftButtonDown;
 			MoreMenuSp.Visibility = Visibility.Collapsed;
-			pp.ForgetPasswordTb.MouseLeftButtonDown += this.forgetPassword_MouseLeftButtonUp;
-			pp.LoginBtnClickedEvent += NormalAccountPasswordLogin;
-			PageFrame.NavigationService.Navigate(pp);
+			passwordPage.ForgetPasswordTb.MouseLeftButtonDown += this.forgetPassword_MouseLeftButtonUp;
+			passwordPage.LoginBtnClickedEvent += NormalAccountPasswordLogin;
+			PageFrame.NavigationService.Navigate(passwordPage);
 		}
 
 		private void TwoStepVerifyPwdBackTb_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -2059,16 +2050,16 @@ namespace FenmeVex.View
 		private void DisplayNameTB_TextChanged(Object sender, TextChangedEventArgs e)
 		{
 			var lastValue = ViewModelLocator.Instance.LoginVM.IsAnonymousNameChecked;
-			var isNameOrNot = AppUIState.getIntance().CheckTextBoxInput(DisplayNameTB, e, lastValue);
-			ViewModelLocator.Instance.LoginVM.IsAnonymousNameChecked = isNameOrNot;
+			var isNameValid = AppUIState.getIntance().CheckTextBoxInput(DisplayNameTB, e, lastValue);
+			ViewModelLocator.Instance.LoginVM.IsAnonymousNameChecked = isNameValid;
 
 		}
 
 		private void tbRegisterName_TextChanged(Object sender, TextChangedEventArgs e)
 		{
-			var isVisiblity = tbRegisterNameErrorHint.Visibility != Visibility.Visible;
-			var issearch = AppUIState.getIntance().CheckTextBoxInput(tbRegisterName, e, isVisiblity);
-			if (issearch)
+			var wasAccepted = tbRegisterNameErrorHint.Visibility != Visibility.Visible;
+			var isAccepted = AppUIState.getIntance().CheckTextBoxInput(tbRegisterName, e, wasAccepted);
+			if (isAccepted)
 				tbRegisterNameErrorHint.Visibility = Visibility.Collapsed;
 			else
 			{
@@ -2079,9 +2070,9 @@ namespace FenmeVex.View
 
 		private void AnnoDisplayNameTB_TextChanged(Object sender, TextChangedEventArgs e)
 		{
-			var visiblity = tbAnnoDisplayNameErrorHint.Visibility != Visibility.Visible;
-			var issearch = AppUIState.getIntance().CheckTextBoxInput(AnnoDisplayNameTB, e, visiblity);
-			tbAnnoDisplayNameErrorHint.Visibility = issearch ? Visibility.Collapsed : Visibility.Visible;
+			var wasAccepted = tbAnnoDisplayNameErrorHint.Visibility != Visibility.Visible;
+			var isAccepted = AppUIState.getIntance().CheckTextBoxInput(AnnoDisplayNameTB, e, wasAccepted);
+			tbAnnoDisplayNameErrorHint.Visibility = isAccepted ? Visibility.Collapsed : Visibility.Visible;
 		}
         private void PasswordBox_OnPasswordChanged(object sender, RoutedEventArgs e)
         {
@@ -2091,7 +2082,7 @@ namespace FenmeVex.View
             if (!mIsLastLoginPwd)
             {
                 // The using block disposes the SecurePassword instance read here when the block
-                // ends. The value handed to AccountService at 1911 is read separately, from a
+                // ends. The value handed to AccountService below is read separately, from a
                 // second access to the property.
                 using (passwordBox.SecurePassword)
                 {
