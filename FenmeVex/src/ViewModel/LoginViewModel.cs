@@ -86,7 +86,7 @@ namespace FenmeVex.ViewModel
                      {
                          if (e.LeftButton == MouseButtonState.Pressed)
                          {
-                             ((Window)AppUIState.getIntance().LoginWindow).DragMove();
+                             AppUIState.getIntance().LoginWindow.DragMove();
                          }
                      }));
             }
@@ -207,7 +207,7 @@ namespace FenmeVex.ViewModel
         /// </summary>
         private static DispatcherTimer timer;
 
-        private VellaLix.Module.RestAPI.LoginQRInfo qrCodeInfo;
+        private LoginQRInfo qrCodeInfo;
 
         private string anonyPhone = string.Empty;
         private string anonymousVerify = string.Empty;
@@ -225,7 +225,7 @@ namespace FenmeVex.ViewModel
         /// Last saved login response for the current account. setLoginRep fills it, and a non-null
         /// value lets LoginExecute and TokenAutoLogin hand it to restLogin.
         /// </summary>
-        private VellaLix.Module.RestAPI.LoginResponse _loginRep = null;
+        private LoginResponse _loginRep = null;
 
         #endregion
         public LoginViewModel(FenmeVex.View.ILoginView loginView)
@@ -786,12 +786,12 @@ namespace FenmeVex.ViewModel
                     if (mLoginState == ELoginState.E_LOGIN_FAIL_UNKNOWN)
                     {
                         // 如果是login fail unknown状态,启动5秒自动清楚状态定时器
-                        startFailureStartTimer();
+                        startFailureCleanTimer();
                     }
                     else if (mLoginState == ELoginState.E_LOGIN_LOGING || mLoginState == ELoginState.E_LOGIN_INIT)
                     {
                         // 如果直接登入Loging/init状态, 则取消定时器
-                        stopFailureStartTimer();
+                        stopFailureCleanTimer();
                     }
                 }
             }
@@ -909,24 +909,19 @@ namespace FenmeVex.ViewModel
         /// </summary>
         public void LoginByRegister(String passwd)
         {
-            {
-                RealLoginMode = LoginType.AccountPasswordLogin;
+            RealLoginMode = LoginType.AccountPasswordLogin;
 
-                UserName = mRegisterAccount;
-                AccountService.GetService().LoginPassword = passwd;
-                LoginExecute();
-            }
+            UserName = mRegisterAccount;
+            AccountService.GetService().LoginPassword = passwd;
+            LoginExecute();
         }
 
         public void LoginByRegister()
         {
-            {
-
-                RealLoginMode = LoginType.AccountPasswordLogin;
-                UserName = mRegisterAccount;
-                AccountService.GetService().LoginPassword = mRegisterPassword;
-                LoginExecute();
-            }
+            RealLoginMode = LoginType.AccountPasswordLogin;
+            UserName = mRegisterAccount;
+            AccountService.GetService().LoginPassword = mRegisterPassword;
+            LoginExecute();
         }
 
         public void LoginByResetPwd(LoginType type, String pwd)
@@ -1001,7 +996,7 @@ namespace FenmeVex.ViewModel
                 // not logged out from the QR config and no login has succeeded yet. Every other
                 // case sends a fresh login.
                 if (RealLoginMode == LoginType.AccountPasswordLogin
-                    && IsAutoLogin == true && LoginRep != null
+                    && IsAutoLogin && LoginRep != null
                     && !QRscanloginConfig.haveLogout
                     && !AccountService.GetService().IsLoginSuccessed)
                 {
@@ -1160,13 +1155,13 @@ namespace FenmeVex.ViewModel
                 RestAPIExecptionResponse execptionResponse = resp as ErrorResponse;
                 HttpResponse httpResponse = resp as HttpResponse;
 
-                ErrorResponse sixDeminResp = resp as ErrorResponse;
+                ErrorResponse errorResponse = resp as ErrorResponse;
                 if (httpResponse != null && httpResponse.hasData())
                 {
                     // The body is decoded once as ErrorResponse, because a 2101 error code is
                     // detected only from the body and not from err.
                     var result = System.Text.Encoding.UTF8.GetString(httpResponse.Data);
-                    sixDeminResp = (ErrorResponse)JsonUtil.toObject(result, typeof(ErrorResponse));
+                    errorResponse = (ErrorResponse)JsonUtil.toObject(result, typeof(ErrorResponse));
                 }
 
                 TwoStepVerifyTokenErrorHintVisible = Visibility.Visible;
@@ -1177,42 +1172,42 @@ namespace FenmeVex.ViewModel
 
                 // Checks run in this order, so a 401 wins over body code 2101. The first match
                 // sets the message.
-                if (((RestAPIResults)(RestAPIResults.GalvelioRestAPI401Unauthorized) == err))
+                if (RestAPIResults.GalvelioRestAPI401Unauthorized == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("PasswdExpiredTxt");
                 }
-                else if (sixDeminResp != null && sixDeminResp.errorCode == 2101)
+                else if (errorResponse != null && errorResponse.errorCode == 2101)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("LoginError2101");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_1001_Failed2Login) == err))
+                else if (RestAPIResults.E_400_1001_Failed2Login == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("UserPasswordErrorTitle");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_1004_UserCountExceeding) == err))
+                else if (RestAPIResults.E_400_1004_UserCountExceeding == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_USER_PASSWORD;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("UserPasswordErrorTitle");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_2011_UserIsRestricted) == err))
+                else if (RestAPIResults.E_400_2011_UserIsRestricted == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
-                    LoginErrorText = (string)Application.Current.FindResource("LoginErrorRestricted"); ;
+                    LoginErrorText = (string)Application.Current.FindResource("LoginErrorRestricted");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_2012_UserIsNotInTheEnterprise) == err))
+                else if (RestAPIResults.E_400_2012_UserIsNotInTheEnterprise == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_NOT_ENTERPRISE;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("loginFailureBy2018");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_1000_UserNotExist) == err))
+                else if (RestAPIResults.E_400_1000_UserNotExist == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("loginFailureBy1000004");
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestDisableTemporarilyCreateMeetingAndJoinMeeting) == err))
+                else if (RestAPIResults.GalvelioRestDisableTemporarilyCreateMeetingAndJoinMeeting == err)
                 {
                     // For these customization keys the password error dialog replaces the inline
                     // message.
@@ -1226,7 +1221,7 @@ namespace FenmeVex.ViewModel
                         loginErrorTipText = FenmeVex.View.Utils.Res.GetString(VersionUtil.IsPrivateCloudVersion() ? "loginFailureBy4103Private" : "loginFailureBy4103");
                     }
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestDisableCreateMeetingAndJoinMeeting) == err))
+                else if (RestAPIResults.GalvelioRestDisableCreateMeetingAndJoinMeeting == err)
                 {
                     if (VersionUtil.CustomerizedKey == "renledex" || VersionUtil.CustomerizedKey == "Welratix" || VersionUtil.CustomerizedKey == "melmerix" || VersionUtil.CustomerizedKey == "ouc")
                     {
@@ -1238,95 +1233,95 @@ namespace FenmeVex.ViewModel
                         loginErrorTipText = FenmeVex.View.Utils.Res.GetString(VersionUtil.IsPrivateCloudVersion() ? "UserPasswordErrorTitle" : "loginFailureBy4104New");
                     }
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestDisableCreatePersonalMeetingAndJoinMeeting) == err))
+                else if (RestAPIResults.GalvelioRestDisableCreatePersonalMeetingAndJoinMeeting == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_NOT_ENTERPRISE;
                     loginErrorTipText = FenmeVex.View.Utils.Res.GetString("loginFailureBy2009");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_403_3003_VersionTooLow)) == err)
+                else if (RestAPIResults.E_403_3003_VersionTooLow == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("versionTooLowTip");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_403_2024_UserSwitchingTooFrequently) == err))
+                else if (RestAPIResults.E_403_2024_UserSwitchingTooFrequently == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("loginFailureBy2024");
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestAPIRefreshTokenExpired)) == err)
+                else if (RestAPIResults.GalvelioRestAPIRefreshTokenExpired == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("RefreshtokenExpired");
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestAPIRefreshTokenInvalid)) == err)
+                else if (RestAPIResults.GalvelioRestAPIRefreshTokenInvalid == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("RefreshtokenExpired");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_2002_WrongAccessToken) == err))
+                else if (RestAPIResults.E_400_2002_WrongAccessToken == err)
                 {
                     //不删除验证码，不改变验证码倒计时，展示验证码错误提示
                     this.VerifyCodeStatus = VerifyCodeStatus.Expired;
                     VerifyCodeErrorTip = (string)Application.Current.TryFindResource("verifycodeExpired");
 
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_2001_InvalidAccessToken) == err))
+                else if (RestAPIResults.E_400_2001_InvalidAccessToken == err)
                 {
                     this.VerifyCodeStatus = VerifyCodeStatus.VerifyCodeError;
                     VerifyCodeErrorTip = (string)Application.Current.TryFindResource("verifycodeError");
                     //输入了错误的验证码，展示验证码输入框
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_403_2010_WrongCaptcha) == err))
+                else if (RestAPIResults.E_403_2010_WrongCaptcha == err)
                 {
                     //错误手机号
                     this.VerifyCodeStatus = VerifyCodeStatus.VerifyCodeError;
                     VerifyCodeErrorTip = (string)Application.Current.TryFindResource("TBCellphoneInputErrorHint");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_403_2036_MaxVerifyFail) == err))
+                else if (RestAPIResults.E_403_2036_MaxVerifyFail == err)
                 {
                     //输入错误验证码达到5次，需要重新获取验证码
                     this.VerifyCodeStatus = VerifyCodeStatus.VerifyCodeError;
                     VerifyCodeErrorTip = (string)Application.Current.TryFindResource("VerifyCodeSendMaxPer24H");
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestAPIPrivacyAccessToken) == err))
+                else if (RestAPIResults.GalvelioRestAPIPrivacyAccessToken == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("RefreshtokenExpired");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_403_2035_MaxRequestTimes) == err))
+                else if (RestAPIResults.E_403_2035_MaxRequestTimes == err)
                 {
                     log.Info("Error Code :E_403_2035_MaxRequestTimes");
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestAPIDISABLE_RELEASE_VERSION) == err))
+                else if (RestAPIResults.GalvelioRestAPIDISABLE_RELEASE_VERSION == err)
                 {
                 }
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestAPI_ValidateCredential_TIPS) == err))
+                else if (RestAPIResults.GalvelioRestAPI_ValidateCredential_TIPS == err)
                 {
                     log.Info(string.Format("onLoginResult, Error Code :{0}", err));
                     HandleErrorCodeTwoStepVerify(execptionResponse);
                     TwoStepVerifyLoginAccount = UserName;
                 }
 
-                else if (((RestAPIResults)(RestAPIResults.GalvelioRestAPI_ValidateCredential_REGIST_TIPS) == err)
-                    || ((RestAPIResults)(RestAPIResults.GalvelioRestAPI_ValidateCredential_BIND_TIPS) == err)
-                    || ((RestAPIResults)(RestAPIResults.GalvelioRestAPI_ValidateCredential_EXPIRED) == err)
-                    || ((RestAPIResults)(RestAPIResults.GalvelioRestAPI_ValidateCredential_FAILED) == err))
+                else if ((RestAPIResults.GalvelioRestAPI_ValidateCredential_REGIST_TIPS == err)
+                    || (RestAPIResults.GalvelioRestAPI_ValidateCredential_BIND_TIPS == err)
+                    || (RestAPIResults.GalvelioRestAPI_ValidateCredential_EXPIRED == err)
+                    || (RestAPIResults.GalvelioRestAPI_ValidateCredential_FAILED == err))
                 {
                     LoginState = ELoginState.E_LOGIN_INIT;
                     log.Info(string.Format("onLoginResult, Error Code :{0}", err));
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_400_UserRegisterInLockedDays) == err))
+                else if (RestAPIResults.E_400_UserRegisterInLockedDays == err)
                 {
                     this.VerifyCodeStatus = VerifyCodeStatus.VerifyCodeError;
                     VerifyCodeErrorTip = (string)Application.Current.TryFindResource("TBUserRegisterInLockedDays");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_REST_ANONY_LOGIN_NOT_ALLOW) == err))
+                else if (RestAPIResults.E_REST_ANONY_LOGIN_NOT_ALLOW == err)
                 {
                     //匿名登录不支持
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("registNotSupport");
                 }
-                else if (((RestAPIResults)(RestAPIResults.E_401_1008_UpdateNameError) == err))
+                else if (RestAPIResults.E_401_1008_UpdateNameError == err)
                 {
                     LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                     LoginErrorText = FenmeVex.View.Utils.Res.GetString("UpdateName100010");
@@ -1355,11 +1350,11 @@ namespace FenmeVex.ViewModel
                 if (execptionResponse.detail.account.Contains('-'))
                 {
                     TwoStepVerifyPhoneWithCountryCode = execptionResponse.detail.account;
-                    var temp = execptionResponse.detail.account.Split('-');
-                    if (temp.Length >= 2)
+                    var accountParts = execptionResponse.detail.account.Split('-');
+                    if (accountParts.Length >= 2)
                     {
-                        TwoStepVerifyCountryCode = FindCountryCode(temp[0]);
-                        TwoStepVerifyPhone = temp[1];
+                        TwoStepVerifyCountryCode = FindCountryCode(accountParts[0]);
+                        TwoStepVerifyPhone = accountParts[1];
                     }
                     else
                     {
@@ -1463,10 +1458,10 @@ namespace FenmeVex.ViewModel
                 }
 
                 //clear phone user
-                int tempIndex = UsersInfo.ElementAt(i).Name.IndexOf("-");
+                int dashIndex = UsersInfo.ElementAt(i).Name.IndexOf("-");
                 // Also removes the phone form of the same number, e.g. "+86-13800" when the
                 // current name is "13800".
-                if (UsersInfo.ElementAt(i).Name.IndexOf("+") != -1 && tempIndex != -1 && UsersInfo.ElementAt(i).Name.Substring(tempIndex + 1).Equals(current.Name))
+                if (UsersInfo.ElementAt(i).Name.IndexOf("+") != -1 && dashIndex != -1 && UsersInfo.ElementAt(i).Name.Substring(dashIndex + 1).Equals(current.Name))
                 {
                     arr.RemoveAt(i);
                 }
@@ -1538,9 +1533,9 @@ namespace FenmeVex.ViewModel
                         else
                             shortUserName = checkedUserName;
                         bool isuserexist = false;
-                        foreach (UserLoginInfo temp in UsersInfo)
+                        foreach (UserLoginInfo existing in UsersInfo)
                         {
-                            if (temp.Name.Equals(shortUserName))
+                            if (existing.Name.Equals(shortUserName))
                             {
                                 isuserexist = true;
                                 break;
@@ -1599,8 +1594,6 @@ namespace FenmeVex.ViewModel
 
             // Computed before removal, since IndexOf changes after RemoveAt.
             bool removecurrent = index == UsersInfo.IndexOf(CurrentUsersInfo);
-            string tempName = UsersInfo.ElementAt(index).Name;
-            UserLoginInfo tempUserInfo = UsersInfo.ElementAt(index);
             UsersInfo.RemoveAt(index);
 
             //待变幻 current userinfo
@@ -1651,7 +1644,7 @@ namespace FenmeVex.ViewModel
 
         #region 失败状态延迟清除
         //失败状态延迟清除
-        private void startFailureStartTimer()
+        private void startFailureCleanTimer()
         {
             // One-shot timer. A new failure does not restart it while it is running.
             if (null == failureCleanTimer)
@@ -1671,7 +1664,7 @@ namespace FenmeVex.ViewModel
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() => LoginState = ELoginState.E_LOGIN_INIT));
         }
-        private void stopFailureStartTimer()
+        private void stopFailureCleanTimer()
         {
             if (null != failureCleanTimer)
             {
@@ -2099,16 +2092,15 @@ namespace FenmeVex.ViewModel
                 AccountService.GetService().ChangePassword("", mForgotPassword, mRegisterAccount, mRegisterVerificationCode)
                     .XySubscribe(r =>
                     {
-                        bool isresetpwsuccess = r.IsNoError();
-                        if (isresetpwsuccess)
+                        if (r.IsNoError())
                         {
                             // On success the new password becomes the stored login password, so
                             // the next login uses it.
                             AccountService.GetService().LoginPassword = mForgotPassword;
                             AccountService.GetService().LoginUserInfo.Password = mForgotPassword;
                         }
-                        LoginWindow aaw = AppUIState.getIntance().LoginWindow;
-                        aaw.onRestChangedPasswordResult(r.Code);
+                        LoginWindow loginWindow = AppUIState.getIntance().LoginWindow;
+                        loginWindow.onRestChangedPasswordResult(r.Code);
                     });
             }
             else
@@ -2260,11 +2252,11 @@ namespace FenmeVex.ViewModel
             }
         }
 
-        internal void UpdateCurrentPlatformInfo(ThirdPlatform text)
+        internal void UpdateCurrentPlatformInfo(ThirdPlatform platform)
         {
             foreach (ThirdPlatform info in ThirdPlatformCollection)
             {
-                if (info.platformName.Equals(text.platformName))
+                if (info.platformName.Equals(platform.platformName))
                 {
                     CurrentPlatform = info;
                 }
@@ -2297,9 +2289,9 @@ namespace FenmeVex.ViewModel
                             (ThirdPlatformResponse)JsonUtil.toObject(result.Data, typeof(ThirdPlatformResponse));
                         if (thirdPlatformResult?.data != null)
                         {
-                            foreach (var platformName in thirdPlatformResult.data)
+                            foreach (var platform in thirdPlatformResult.data)
                             {
-                                collection.Add(platformName);
+                                collection.Add(platform);
                             }
                         }
                     }
@@ -2351,12 +2343,9 @@ namespace FenmeVex.ViewModel
                 LoginState = ELoginState.E_LOGIN_FAIL_UNKNOWN;
                 return;
             }
-            var authtype = string.Empty;
-            var code = string.Empty;
-            var personid = string.Empty;
-            authtype = nvc.Get("type");
-            code = nvc.Get("code");
-            personid = nvc.Get("personId");
+            var authtype = nvc.Get("type");
+            var code = nvc.Get("code");
+            var personid = nvc.Get("personId");
             ThirdLoginDisplayname = nvc.Get("displayName");
 
             //保存是否需要更新密码状态
@@ -2371,13 +2360,13 @@ namespace FenmeVex.ViewModel
         /// <summary>
         /// An Lx login shows only the one given account in the list.
         /// </summary>
-        public void onLoginUserResult(UserLoginInfo UsersInfolx)
+        public void onLoginUserResult(UserLoginInfo lxUserInfo)
         {
             ObservableCollection<UserLoginInfo> lxusers = new ObservableCollection<UserLoginInfo>();
-            lxusers.Add(UsersInfolx);
+            lxusers.Add(lxUserInfo);
             UsersInfo = lxusers;
             log.Info("set CurrentUsersInfo:" + JsonUtil.toJson(UsersInfo));
-            CurrentUsersInfo = UsersInfolx;
+            CurrentUsersInfo = lxUserInfo;
         }
 
         public ImageSource QRLoginImage
@@ -2404,7 +2393,7 @@ namespace FenmeVex.ViewModel
                 RaisePropertyChanged("LoginQRInfoQuerySuccessful");
             }
         }
-        public VellaLix.Module.RestAPI.LoginQRInfo LoginQRCodeInfo
+        public LoginQRInfo LoginQRCodeInfo
         {
             get
             {
@@ -2420,16 +2409,16 @@ namespace FenmeVex.ViewModel
         /// Shows a new QR code and starts polling its status every 2 s. The timer is created once
         /// and reused. On failure an error code is drawn and the network error message is shown.
         /// </summary>
-        public void onLoginQRinfoResult(LoginQRInfo buf, RestAPIResults result)
+        public void onLoginQRinfoResult(LoginQRInfo qrInfo, RestAPIResults result)
         {
-            if (buf != null && result == RestAPIResults.GalvelioRestAPISuccess)
+            if (qrInfo != null && result == RestAPIResults.GalvelioRestAPISuccess)
             {
-                LoginQRCodeInfo = buf;
+                LoginQRCodeInfo = qrInfo;
                 LoginQRCodeInfo.storedTime = DateTime.Now;
                 LoginQRCodeInfo.storeDuration = LoginQRCodeInfo.expires;
                 LoginQRInfoQuerySuccessful = true;
 
-                log.Info(string.Format("onLoginQRinfoResult:{0}", buf));
+                log.Info(string.Format("onLoginQRinfoResult:{0}", qrInfo));
 
                 QRLoginImage = QRUtil.CreateQrCode(LoginQRCodeInfo.content);
 
@@ -2460,12 +2449,12 @@ namespace FenmeVex.ViewModel
         /// Status codes 201, 202 and 205 change nothing. 203 stops polling. 204 starts the login,
         /// stops polling and asks for a fresh QR code.
         /// </summary>
-        public void onLoginQRCodeStatus(LoginQRstatus lqr, RestAPIResults result)
+        public void onLoginQRCodeStatus(LoginQRstatus qrStatus, RestAPIResults result)
         {
             if (result == RestAPIResults.GalvelioRestAPISuccess)
             {
-                if (lqr != null)
-                    switch (lqr.code)
+                if (qrStatus != null)
+                    switch (qrStatus.code)
                     {
                         case 201:
                             break;
@@ -2771,8 +2760,8 @@ namespace FenmeVex.ViewModel
 
         public void SaveEnterpriseDomain()
         {
-            DBEnterpriseDomain lxsso = new DBEnterpriseDomain(enterpriseDomain, remeberDomain);
-            GalvelioServiceFactory.getGalvelioService()?.dbUpdateEnterpriseDomain(lxsso);
+            DBEnterpriseDomain domainInfo = new DBEnterpriseDomain(enterpriseDomain, remeberDomain);
+            GalvelioServiceFactory.getGalvelioService()?.dbUpdateEnterpriseDomain(domainInfo);
         }
 
         public ICommand ContinueSSO
@@ -2955,7 +2944,7 @@ namespace FenmeVex.ViewModel
                             verifyCodetimer.Tick += (sender, args) =>
                             {
                                 VerifyCodeTimerCount--;
-                                GainString();
+                                UpdateReSendText();
 
                                 if (VerifyCodeTimerCount <= 0)
                                 {
@@ -2966,7 +2955,7 @@ namespace FenmeVex.ViewModel
 
                         VerifyCodeTimerCount = 60;
 
-                        GainString();
+                        UpdateReSendText();
                         verifyCodetimer.Start();
                     }
                 }
@@ -2994,23 +2983,23 @@ namespace FenmeVex.ViewModel
 
 
         private int count;
-        private ICommand verifyCode;
+        private ICommand verifyCodeLogin;
         private ICommand updateAccountLoginMode;
         private LoginType loginMode;
         private string lauguage;
-        private ICommand RegisterAndLogin;
+        private ICommand registerAndLoginDone;
 
         /// <summary>
         /// English puts the label before the seconds, other languages after, e.g. "58s"+label or
         /// label+"58s".
         /// </summary>
-        void GainString()
+        void UpdateReSendText()
         {
-            var temstr = (string)Application.Current.TryFindResource("reSendVerifycode");
-            ReSendText = VerifyCodeTimerCount.ToString() + "s" + temstr;
+            var resendLabel = (string)Application.Current.TryFindResource("reSendVerifycode");
+            ReSendText = VerifyCodeTimerCount.ToString() + "s" + resendLabel;
             if (LanguageService.GetService().IsEnglish())
             {
-                ReSendText = temstr + VerifyCodeTimerCount.ToString() + "s";
+                ReSendText = resendLabel + VerifyCodeTimerCount.ToString() + "s";
             }
 
         }
@@ -3053,7 +3042,7 @@ namespace FenmeVex.ViewModel
         {
             get
             {
-                return verifyCode ?? (verifyCode = new RelayCommand<LoginType>(ExecuteVerifyCodeLogin));
+                return verifyCodeLogin ?? (verifyCodeLogin = new RelayCommand<LoginType>(ExecuteVerifyCodeLogin));
             }
         }
 
@@ -3064,22 +3053,22 @@ namespace FenmeVex.ViewModel
         private void ExecuteVerifyCodeLogin(LoginType ltype)
         {
             RealLoginMode = ltype;
-            string type = string.Empty;
+            string displayName = string.Empty;
             switch (ltype)
             {
                 case LoginType.AnonymousVerifyCodeLogin:
-                    type = string.IsNullOrWhiteSpace(AnonymousName) ? "PC-Anony" : AnonymousName;
+                    displayName = string.IsNullOrWhiteSpace(AnonymousName) ? "PC-Anony" : AnonymousName;
                     break;
                 case LoginType.TwoStepVerifyVerifyCodeLogin:
                 case LoginType.AccountVerifyCodeLogin:
-                    type = "";
+                    displayName = "";
                     break;
                 default:
                     return;
             }
 
             log.Info(string.Format("call ExecuteVerifyCodeLogin  para:AnonymousPhone:{0},AnonyMousVerifyCode:{1},type:{2},name:{3}",
-                AnonymousPhoneWithCountryCode, AnonyMousVerifyCode, ltype, type));
+                AnonymousPhoneWithCountryCode, AnonyMousVerifyCode, ltype, displayName));
 
             string phone = string.Empty;
             string verificationCode = string.Empty;
@@ -3101,7 +3090,7 @@ namespace FenmeVex.ViewModel
                 AccountService.GetService().AnonymousLogin = false;
                 // 保存是否需要更新密码状态
                 ConfigService.GetService().LocalSetting.isNeedHandlePwdExpire = true;
-                GalvelioServiceFactory.getGalvelioService()?.restVerifyCodeLogin(phone, verificationCode, type);
+                GalvelioServiceFactory.getGalvelioService()?.restVerifyCodeLogin(phone, verificationCode, displayName);
             }
             else
             {
@@ -3150,11 +3139,11 @@ namespace FenmeVex.ViewModel
         {
             log.Info(string.Format("ActionAccountLoginModeCmd,RealLoginMode:{0}", RealLoginMode));
             //密码校验转验证码
-            if (isAccountPsw != ((RealLoginMode == LoginType.AccountPasswordLogin) ? true : false))
+            if (isAccountPsw != (RealLoginMode == LoginType.AccountPasswordLogin))
             {
                 InitCodeStatus();
 
-                RealLoginMode = (isAccountPsw == true) ? LoginType.AccountPasswordLogin : LoginType.AccountVerifyCodeLogin;
+                RealLoginMode = isAccountPsw ? LoginType.AccountPasswordLogin : LoginType.AccountVerifyCodeLogin;
                 CheckLoginButtonEnable();
             }
         }
@@ -3191,7 +3180,7 @@ namespace FenmeVex.ViewModel
                 }
                 else
                 {
-                    GainString();
+                    UpdateReSendText();
                 }
             }
         }
@@ -3232,7 +3221,7 @@ namespace FenmeVex.ViewModel
         {
             get
             {
-                return RegisterAndLogin ?? (RegisterAndLogin = new RelayCommand(RegisterLogin));
+                return registerAndLoginDone ?? (registerAndLoginDone = new RelayCommand(RegisterLogin));
             }
         }
 
@@ -3256,7 +3245,7 @@ namespace FenmeVex.ViewModel
 
         #region token绑定自动登录
 
-        public VellaLix.Module.RestAPI.LoginResponse LoginRep
+        public LoginResponse LoginRep
         {
             get
             {
@@ -3280,14 +3269,14 @@ namespace FenmeVex.ViewModel
 
             // The lookup key uses the protected password, matching the form in which it was
             // stored.
-            var tempRep = GalvelioServiceFactory.getGalvelioService()?.getUserAutoLoginInfo(username, PasswordProtection.protect(pwd));
+            var autoLoginInfo = GalvelioServiceFactory.getGalvelioService()?.getUserAutoLoginInfo(username, PasswordProtection.protect(pwd));
 
-            if (null != tempRep && !string.IsNullOrWhiteSpace(tempRep.loginResponseInfo))
+            if (null != autoLoginInfo && !string.IsNullOrWhiteSpace(autoLoginInfo.loginResponseInfo))
             {
                 // 下次自动登录时，若距离初始登录超过15天，则强制用户密码登录
-                if ((DateTime.Now - tempRep.startTime).TotalSeconds > (new TimeSpan(15, 0, 0, 0)).TotalSeconds) return;
+                if ((DateTime.Now - autoLoginInfo.startTime).TotalSeconds > (new TimeSpan(15, 0, 0, 0)).TotalSeconds) return;
 
-                LoginResponse response = JsonUtil.toObject(tempRep.loginResponseInfo, typeof(LoginResponse)) as LoginResponse;
+                LoginResponse response = JsonUtil.toObject(autoLoginInfo.loginResponseInfo, typeof(LoginResponse)) as LoginResponse;
                 if (null != response)
                 {
                     // The security key is stored protected and is unprotected here before use.
