@@ -11,7 +11,7 @@ namespace VellaLix.Utils
     {
         private static CustomAppUri instance;
 
-        private static object obj = new object();
+        private static object instanceLock = new object();
 
         private const string TORRERA_SERVER_ADDRESS = "server.vendor.example";
         private const string WELDAREN_SERVER_ADDRESS = "server.clientone.example";
@@ -23,7 +23,7 @@ namespace VellaLix.Utils
         {
             if (instance == null)
             {
-                lock (obj)
+                lock (instanceLock)
                 {
                     if (instance == null)
                     {

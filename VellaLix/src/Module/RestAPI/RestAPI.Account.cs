@@ -143,8 +143,8 @@ namespace VellaLix.Module.RestAPI
         /// <summary>Logs in with the code that the platform's authorisation handed to the launch link.</summary>
         public void ThirdLogin(string platformType, string code, string personId)
         {
-            ThirdRequest = new ThirdLoginRequest { platformCode = platformType, code = code, personId = personId, deviceSn = loginAssistantRequest.deviceSn };
-            Send(new HttpPut(mUris.getThirdLogin()), ThirdRequest, response => handleAccountLoginResponse(response, null, ret => ret));
+            thirdLoginRequest = new ThirdLoginRequest { platformCode = platformType, code = code, personId = personId, deviceSn = loginAssistantRequest.deviceSn };
+            Send(new HttpPut(mUris.getThirdLogin()), thirdLoginRequest, response => handleAccountLoginResponse(response, null, ret => ret));
         }
 
         /// <summary>Looks up an enterprise by its domain or by an email address; the answer is handed on as LDAPResponse JSON.</summary>

@@ -460,7 +460,7 @@ namespace VellaLix.Module.RestAPI
             mUris.SetCustomerKey(customerKey);
         }
 
-        private ThirdLoginRequest ThirdRequest = null;
+        private ThirdLoginRequest thirdLoginRequest = null;
         LoginRequest loginRequest = null;
         QrCodeLoginRequest qrLoginRequest = null;
         LXLoginRequest lxLoginRequest = null;
@@ -582,8 +582,6 @@ namespace VellaLix.Module.RestAPI
             Uri uri = mUris.getAnonymousLoginUrl();
             HttpRequest request = new HttpPut(uri);
             request.setData(json);
-            // The response goes to handlAnonymouseLoginResponse on the connector's thread; the
-            // trailing arguments are passed as they are for every call in this class.
             HttpConnector.postExecute(request, handlAnonymouseLoginResponse, 5, null, true);
         }
 
@@ -592,53 +590,53 @@ namespace VellaLix.Module.RestAPI
             RestAPIResults status = GetRestResponseStatusCode(httpResponse);
             log.Info(String.Format("handlAnonymouseLoginResponse,result:{0}", status));
 
-            LoginResponse Response = null;
+            LoginResponse response = null;
             if (status == RestAPIResults.NoError)
             {
                 string buf = Encoding.UTF8.GetString(httpResponse.Data);
                 log.Info("handlAnonymouseLoginResponse:" + LogUtil.Base64Log(" " + buf));
                 try
                 {
-                    Response = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
+                    response = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
                     // The identity comes from the shared login request, which is still the empty
                     // account unless another login set it.
-                    Response.indentity = loginRequest.account;
-                    ApplyLoginResponse(Response);
+                    response.indentity = loginRequest.account;
+                    ApplyLoginResponse(response);
 
                 }
                 catch (Exception exception)
                 {
                     log.Info("handlAnonymouseLoginResponse, JsonUtil.toObject exception:" + exception.StackTrace);
                     // Any exception while parsing or applying the response turns success into
-                    // ServerError, but Response may already be non-null and is passed on as it is.
+                    // ServerError, but response may already be non-null and is passed on as it is.
                     status = RestAPIResults.ServerError;
                 }
             }
             // Always called exactly once, whether the login succeeded or failed.
-            mCallbacks.onRestLoginResult(Response, status);
+            mCallbacks.onRestLoginResult(response, status);
         }
 
         /// <summary>
         /// Keeps the identity of a logged-in user on the URIs and the provision, sends the
         /// follow-up requests and hands the profile to the callbacks.
         /// </summary>
-        private void ApplyLoginResponse(LoginResponse Response)
+        private void ApplyLoginResponse(LoginResponse response)
         {
-            loginData = Response;
+            loginData = response;
             // The security key and user id must be stored on the URIs before the follow-up
             // requests below, because those requests are built from mUris.
-            mUris.mSecureKey = Response.securityKey;
+            mUris.mSecureKey = response.securityKey;
             // A response with no profile leaves no user id.
-            mUris.userid = Response.userProfile?.id ?? -1;
-            mProvision.deviceId = Response.userDevice.id;
-            var userp = Response.userProfile;
-            if (userp != null)
+            mUris.userid = response.userProfile?.id ?? -1;
+            mProvision.deviceId = response.userDevice.id;
+            var profile = response.userProfile;
+            if (profile != null)
             {
-                mProvision.id = userp.id.ToString();
+                mProvision.id = profile.id.ToString();
                 // When the server sends no callUri, one is built as "<id>@<deviceType>",
                 // for example "12345@PC".
-                mProvision.uri = string.IsNullOrEmpty(Response.callUri) ? startCallUri(userp.id.ToString(), mProvision.deviceType) : Response.callUri;
-                mProvision.displayName = userp.displayName;
+                mProvision.uri = string.IsNullOrEmpty(response.callUri) ? buildCallUri(profile.id.ToString(), mProvision.deviceType) : response.callUri;
+                mProvision.displayName = profile.displayName;
             }
             mProvision.softwareVersion = VersionUtil.getSoftwareVersion();
             GetBaseInfo();
@@ -647,12 +645,12 @@ namespace VellaLix.Module.RestAPI
             // Get user domain/common/file config
 
             getServerConfig();
-            GetMultiConfig(Response.indentity, Response.enterpriseSecurityConfigTimeMillis);
+            GetMultiConfig(response.indentity, response.enterpriseSecurityConfigTimeMillis);
 
             getDeviceConfig();
             getDeviceList();
             getCloudMeetingList(-1);
-            mCallbacks.onRestUserProfileChanged(Response.userProfile, Response.userInEnterprise, Response.userDevice, Response.securityKey, false, false);
+            mCallbacks.onRestUserProfileChanged(response.userProfile, response.userInEnterprise, response.userDevice, response.securityKey, false, false);
         }
 
         /// <summary>
@@ -832,9 +830,7 @@ namespace VellaLix.Module.RestAPI
 
             // When a zone domain lookup is needed, it must finish successfully before the login
             // starts, because the lookup's result decides where the login is sent.
-            bool isNeedQueryZoneDomain = mUris.IsNeedQueryZoneDomain();
-
-            if (isNeedQueryZoneDomain)
+            if (mUris.IsNeedQueryZoneDomain())
             {
                 ZoneDomainRequest zoneDomainRequest = CreateZoneDomainParam(WinDeviceType.PC_CLIENT, username);
                 
@@ -894,8 +890,7 @@ namespace VellaLix.Module.RestAPI
                 }
             }, exception => {
                 log.Info(string.Format("login error:{0}", exception));
-                if (exception is RxHttpException) {
-                    RxHttpException httpException = (RxHttpException)exception;
+                if (exception is RxHttpException httpException) {
                     mCallbacks.onRestLoginResult(null, httpException.Code);
                 } else {
                     mCallbacks.onRestLoginResult(null, RestAPIResults.ServerError);
@@ -910,7 +905,7 @@ namespace VellaLix.Module.RestAPI
             });
         }
 
-        private string startCallUri(string value, string type)
+        private string buildCallUri(string value, string type)
         {
             return value + "@" + type;
         }
@@ -937,7 +932,7 @@ namespace VellaLix.Module.RestAPI
                     tokenResp = (TokenLoginResponse)JsonUtil.toObject(buf, typeof(TokenLoginResponse));
                     if (tokenResp != null)
                     {
-                        loginRep = tokenResp != null ? tokenResp.data : null;
+                        loginRep = tokenResp.data;
 
                         // A null data field throws here and is reported as ServerError.
                         loginRep.indentity = mUris.isRalvozoLogin ? "" : loginRequest.account;
@@ -957,12 +952,12 @@ namespace VellaLix.Module.RestAPI
 
         private void HandleLoginResponse(RxHttpResult<LoginResponse> result, bool encryptLogin = false) {
             if(result.IsNoError()) {
-                var Response = result.Data;
-                log.Info("---login--- response:" + LogUtil.Base64Log(JsonUtil.toJson(Response)));
+                var response = result.Data;
+                log.Info("---login--- response:" + LogUtil.Base64Log(JsonUtil.toJson(response)));
                 // The identity is empty for a Ralvozo login; otherwise it is the account that was
                 // sent.
-                Response.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
-                handleLoginSuccessResponse(Response, result.Code);
+                response.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
+                handleLoginSuccessResponse(response, result.Code);
             } else {
                 log.Info("---login--- errorMsg:" + result.ErrorDataBuf);
                 // If an encrypted login is refused with NeedNormalLoginAgain, it is tried once in
@@ -982,20 +977,20 @@ namespace VellaLix.Module.RestAPI
         {
             RestAPIResults ret = GetRestResponseStatusCode(httpResponse);
 
-            LoginResponse Response = null;
+            LoginResponse response = null;
             if (ret == RestAPIResults.NoError)
             {
                 string buf = Encoding.UTF8.GetString(httpResponse.Data);
                 try
                 {
                     log.Info("---login--- response:" + LogUtil.Base64Log(buf));
-                    Response = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
+                    response = (LoginResponse)JsonUtil.toObject(buf, typeof(LoginResponse));
                     
-                    Response.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
+                    response.indentity = mUris.isRalvozoLogin ? "" : loginRequest?.account;
                     // A first login with an initial password is reported as
                     // E_400_3080_InitPassword, not as success, so the user changes the password
                     // before handleLoginSuccessResponse runs.
-                    if (Response.initPassword)
+                    if (response.initPassword)
                     {
                         log.Info("handleLoginResponse, first login need change password");
                         ret = RestAPIResults.E_400_3080_InitPassword;
@@ -1003,14 +998,14 @@ namespace VellaLix.Module.RestAPI
                     }
                     else
                     {
-                        handleLoginSuccessResponse(Response, ret);
+                        handleLoginSuccessResponse(response, ret);
                     }
                 }
                 catch (Exception exception)
                 {
                     log.Info("handleLoginResponse, JsonUtil.toObject exception:" + exception.StackTrace);
                     ret = RestAPIResults.ServerError;
-                    mCallbacks.onRestLoginResult(Response, ret);
+                    mCallbacks.onRestLoginResult(response, ret);
                 }
             }
             else
@@ -1034,7 +1029,7 @@ namespace VellaLix.Module.RestAPI
                     {
                         string buf = Encoding.UTF8.GetString(httpResponse.Data);
                         log.Info("<--handleGetDefaultSite resp info --> buf :" + buf);
-                        AutonetTestServer server = (AutonetTestServer)JsonUtil.toObject(buf, typeof(AutonetTestServer)); ;
+                        AutonetTestServer server = (AutonetTestServer)JsonUtil.toObject(buf, typeof(AutonetTestServer));
                         mCallbacks.onRestGetDefaultSite(server, ret);
                     }
                     catch (Exception e)

@@ -66,10 +66,7 @@ namespace VellaLix.Service.Types
         public string loginResponseInfo { get; set; }
         public DateTime startTime { get; set; }
     }
-}
 
-namespace VellaLix.Service.Types
-{
     public class PublicKeyResponse
     {
         /// <summary>The server's RSA public key as RSA key XML.</summary>

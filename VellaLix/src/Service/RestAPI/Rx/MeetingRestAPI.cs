@@ -254,11 +254,7 @@ namespace VellaLix.Service.RestAPI.Rx
 		    HttpRequest request = new HttpPut(url);
 		    var data = JsonUtil.toJson(callHistory);
 		    request.setData(data);
-		    // url is read null-conditionally here only for logging; the HttpPut above has already
-		    // been built with it.
-		    Log.Info("SetCallHistory2Server,url:" + LogUtil.Base64Log(url?.AbsoluteUri) + ",data:" + data);
-		    // The server's reply is deserialized as a bool; the call history is sent as a PUT, so
-		    // repeating it with the same data sends the same body again.
+		    Log.Info("SetCallHistory2Server,url:" + LogUtil.Base64Log(url.AbsoluteUri) + ",data:" + data);
 		    return GetObjectResultObservable<bool>(request);
 	    }
 

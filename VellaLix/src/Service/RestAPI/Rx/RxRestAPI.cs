@@ -37,7 +37,7 @@ namespace VellaLix.Service.RestAPI.Rx
 
         protected IObservable<RxHttpResult> GetNoDataResultObservable(HttpRequest request)
         {
-            return Send<object>(request, body => null).Select(result => (RxHttpResult)result);
+            return Send<object>(request, body => null);
         }
 
         private IObservable<RxHttpResult<T>> Send<T>(HttpRequest request, Func<string, T> parse)
