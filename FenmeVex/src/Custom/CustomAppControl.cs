@@ -12,7 +12,7 @@ namespace FenmeVex.Custom
     /// </summary>
     public class CustomAppControl
     {
-        private static Object obj = new Object();
+        private static Object instanceLock = new Object();
 
         private static CustomAppControl instance;
         /// <summary>
@@ -24,7 +24,7 @@ namespace FenmeVex.Custom
         {
             if (instance == null)
             {
-                lock (obj)
+                lock (instanceLock)
                 {
                     if (instance == null)
                     {
@@ -35,9 +35,6 @@ namespace FenmeVex.Custom
             return instance;
         }
 
-        /// <summary>
-        /// Private, so instances come only from GetInstance.
-        /// </summary>
         private CustomAppControl()
         {
 
@@ -178,8 +175,7 @@ namespace FenmeVex.Custom
         public bool IsPhoneLoginVisible()
         {
             // Phone login shows only for the weldaren edition.
-            bool visible = "weldaren".Equals(VersionUtil.CustomerizedKey);
-            return visible;
+            return "weldaren".Equals(VersionUtil.CustomerizedKey);
         }
 
         public Visibility GetPhoneLoginVisible()

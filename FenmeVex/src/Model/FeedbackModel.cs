@@ -13,7 +13,7 @@ namespace FenmeVex.Model
         /// <summary>
         /// This logger is not used by any member of this class.
         /// </summary>
-        private log4net.ILog log = LogManager.GetLogger(typeof(FeedbackModel).Name);
+        private ILog log = LogManager.GetLogger(typeof(FeedbackModel).Name);
 
         string mCustomServiceGalvelio = string.Empty;
         public string CustomServiceGalvelio 
@@ -23,7 +23,6 @@ namespace FenmeVex.Model
             // keeps the previous value and raises no change notification.
             set
             {
-                // Once set, this contact can never be cleared back to empty through the setter.
                 if (!string.IsNullOrWhiteSpace(value))
                 {
                     mCustomServiceGalvelio = value;
@@ -149,10 +148,6 @@ namespace FenmeVex.Model
         }
 
         Visibility mCustomeServicePhoneVisiBility = Visibility.Visible;
-        /// <summary>
-        /// The property name is passed as a literal; renaming the property without changing this
-        /// string and the XAML breaks the binding.
-        /// </summary>
         public Visibility CustomeServicePhoneVisiBility 
         {
             get { return mCustomeServicePhoneVisiBility; }

@@ -264,16 +264,13 @@ namespace FenmeVex.Model
         }
     }
 
-    /// <summary>
-    /// Marked obsolete; the compiler warns wherever this type is used.
-    /// </summary>
-    [System.ObsoleteAttribute]
+    [Obsolete]
     public class SettingGeneralModel : FenmeVex.View.XyObservableObject
     {
         /// <summary>
         /// This logger is not used by any member of this class.
         /// </summary>
-        private log4net.ILog mlog = LogManager.GetLogger(typeof(SettingGeneralModel).Name);
+        private ILog mlog = LogManager.GetLogger(typeof(SettingGeneralModel).Name);
 
         Visibility emailInfoVisible = Visibility.Visible;
         public Visibility EmailInfoVisible

@@ -123,7 +123,7 @@ namespace FenmeVex.Service
         /// <param name="strOne">字符串1</param>
         /// <param name="strTwo">字符串2</param>
         /// <returns></returns>
-        public bool IsStringEqualCasInsensescies(string strOne, string strTwo)
+        public bool IsStringEqualCaseInsensitive(string strOne, string strTwo)
         {
             // Compares ignoring case; two nulls compare as equal, and null compared with a
             // non-null string does not.
@@ -140,7 +140,7 @@ namespace FenmeVex.Service
         /// <returns></returns>
         public bool IsPriLink()
         {
-            if (Link != null && (IsStringEqualCasInsensescies("torrera-private-caplink", Link.Scheme)))
+            if (Link != null && (IsStringEqualCaseInsensitive("torrera-private-caplink", Link.Scheme)))
                 return true;
             return false;
         }
@@ -152,7 +152,7 @@ namespace FenmeVex.Service
         /// 
         public bool IsJoinMeetingLink()
         {
-            if (Link != null && IsStringEqualCasInsensescies("joinMeeting", Link.Host))
+            if (Link != null && IsStringEqualCaseInsensitive("joinMeeting", Link.Host))
             {
                 return true;
             }
@@ -167,7 +167,7 @@ namespace FenmeVex.Service
         /// 
         public bool IsPubJoinMeetingLink()
         {
-            if (Link != null && "torrera-caplink" == Link.Scheme && (IsStringEqualCasInsensescies("joinMeeting", Link.Host)))
+            if (Link != null && "torrera-caplink" == Link.Scheme && (IsStringEqualCaseInsensitive("joinMeeting", Link.Host)))
             {
                 return true;
             }
@@ -182,7 +182,7 @@ namespace FenmeVex.Service
         /// 
         public bool IsPriJoinMeetingLink()
         {
-            if (Link != null && "torrera-private-caplink" == Link.Scheme && (IsStringEqualCasInsensescies("joinMeeting", Link.Host)))
+            if (Link != null && "torrera-private-caplink" == Link.Scheme && (IsStringEqualCaseInsensitive("joinMeeting", Link.Host)))
             {
                 return true;
             }
@@ -196,7 +196,7 @@ namespace FenmeVex.Service
         public bool IsThirdAuthLink()
         {
             // The host is matched against "thridAuth" spelled exactly this way, ignoring case.
-            if (Link != null && "torrera-caplink" == Link.Scheme && (IsStringEqualCasInsensescies("thridAuth", Link.Host)))
+            if (Link != null && "torrera-caplink" == Link.Scheme && (IsStringEqualCaseInsensitive("thridAuth", Link.Host)))
             {
                 return true;
             }
@@ -206,8 +206,8 @@ namespace FenmeVex.Service
 
         public bool IsOutlookLink()
         {
-            if (Link != null && (IsStringEqualCasInsensescies("torrera-caplink", Link.Scheme)) &&
-                (IsStringEqualCasInsensescies("OutlookAddin", Link.Host)))
+            if (Link != null && (IsStringEqualCaseInsensitive("torrera-caplink", Link.Scheme)) &&
+                (IsStringEqualCaseInsensitive("OutlookAddin", Link.Host)))
             {
                 return true;
             }
@@ -217,8 +217,8 @@ namespace FenmeVex.Service
 
         public bool IsWxWorkLink()
         {
-            if (Link != null && (IsStringEqualCasInsensescies("torrera-caplink", Link.Scheme)) &&
-                (IsStringEqualCasInsensescies("wxworklocal", Link.Host)))
+            if (Link != null && (IsStringEqualCaseInsensitive("torrera-caplink", Link.Scheme)) &&
+                (IsStringEqualCaseInsensitive("wxworklocal", Link.Host)))
             {
                 return true;
             }
@@ -232,8 +232,8 @@ namespace FenmeVex.Service
         /// <returns></returns>
         public bool IsAnnoCallLink()
         {
-            if (Link != null && (IsStringEqualCasInsensescies("torrera-caplink", Link.Scheme)) &&
-                (IsStringEqualCasInsensescies("annoCall", Link.Host)))
+            if (Link != null && (IsStringEqualCaseInsensitive("torrera-caplink", Link.Scheme)) &&
+                (IsStringEqualCaseInsensitive("annoCall", Link.Host)))
             {
                 return true;
             }
@@ -257,8 +257,6 @@ namespace FenmeVex.Service
         {
             get
             {
-                // Each subscription attaches its own handler to the private event and detaches it
-                // on dispose.
                 return Observable.FromEvent<LinkStart>((action) => this.SchemeCallEvent += action, (action) => this.SchemeCallEvent -= action);
             }
         }

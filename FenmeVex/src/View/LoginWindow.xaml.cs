@@ -1994,7 +1994,7 @@ namespace FenmeVex.View
 			mResetPasswordWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
 			if(isInitPwd)
 			{
-				mResetPasswordWindow.RestHintTb.Text = Res.GetString("ResetPwdReasonInitPwd");
+				mResetPasswordWindow.ResetHintTb.Text = Res.GetString("ResetPwdReasonInitPwd");
 			}
 			// Action 1 records which flow opened the reset window, so onRestChangedPasswordResult
 			// knows how to continue. Action 0 means the window is gone.

@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Win32;
-using ST = System.Threading;
 
 namespace FenmeVex.Controls.UserControl
 {
@@ -22,18 +20,18 @@ namespace FenmeVex.Controls.UserControl
         /// Hides the inherited Content. Setting it updates tbContent's text and keeps the TextBlock
         /// as the visual content.
         /// </summary>
-        public string Content
+        public new string Content
         {
             set { SetValue(ContentProperty, value); }
             get { return (string)GetValue(ContentProperty); }
         }
 
-        public static readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(string), typeof(PopTipUC), new FrameworkPropertyMetadata(new PropertyChangedCallback(ChangeContent)));
+        public static new readonly DependencyProperty ContentProperty = DependencyProperty.Register("Content", typeof(string), typeof(PopTipUC), new FrameworkPropertyMetadata(new PropertyChangedCallback(ChangeContent)));
 
-        private static void ChangeContent(System.Windows.DependencyObject obj, System.Windows.DependencyPropertyChangedEventArgs r)
+        private static void ChangeContent(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PopTipUC uc = (PopTipUC)obj;
-            uc.tbContent.Text = r.NewValue as string;
+            PopTipUC uc = (PopTipUC)d;
+            uc.tbContent.Text = e.NewValue as string;
         }
         #endregion
     }

@@ -37,7 +37,7 @@ namespace FenmeVex.View.PopupWindows
             this.loginType = loginType;
             this.user = user;
             this.pwd = pwd;
-            RestHintTb.Text = Res.GetString(isPwdExpired ? "PasswdExpiredTxt"
+            ResetHintTb.Text = Res.GetString(isPwdExpired ? "PasswdExpiredTxt"
                 : mode == ResetPasswordMode.Enhancement ? "StrongPwdRuleHintForChangePwd" : "inputPasswordEnhancementHint2");
             Closed += (s, e) =>
             {

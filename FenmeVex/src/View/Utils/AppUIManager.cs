@@ -178,8 +178,7 @@ namespace FenmeVex.View.Utils {
 
             Log.Info($"funConfig:{JsonUtil.toJson(GetConstFieldInfos(typeof(AppFunConfigData)))}, isCustomApp:{IsCustomApp()}");
             if (IsCustomApp()) {
-                var entStrData = AppFunConfigData.CustomServers;
-                ServerManager.GetManager().UpdateAppFunConfig(true, entStrData, false, true, true);
+                ServerManager.GetManager().UpdateAppFunConfig(true, AppFunConfigData.CustomServers, false, true, true);
                 ServerManager.GetManager().CustomVersion = "1.0.0";
                 ServerManager.GetManager().IsUseWsProxy = false;
             }
@@ -454,8 +453,7 @@ namespace FenmeVex.View.Utils {
 
         public static bool IsShowService288() {
             var isInternalNewPartition = DatabaseService.GetService().AddressInfo?.isUserAssignDomain ?? false;
-            var isNormal = !isInternalNewPartition && !IsCustomApp() && DatabaseService.GetService().AddressInfo?.mServerAddress == "cloud.vendor.example";
-            return isNormal;
+            return !isInternalNewPartition && !IsCustomApp() && DatabaseService.GetService().AddressInfo?.mServerAddress == "cloud.vendor.example";
         }
 
         public static Visibility GetInviteMeetingShareVisible() {
