@@ -242,11 +242,11 @@ namespace FenmeVex.Service
         /// </summary>
         void UpdateFDService()
         {
-            var filterType = FDServiceBusiType;
+            var previousType = FDServiceBusiType;
 
-            SetFd(filterType, false);
+            SetFd(previousType, false);
 
-            Log.InfoFormat("[fd] stop service type: {0}", filterType);
+            Log.InfoFormat("[fd] stop service type: {0}", previousType);
 
             var broadCast = GetFaceDetectBroadcastBadge();
             var remoteFaceInfo = GetFaceDetectRemoteFaceInfo();

@@ -79,7 +79,7 @@ namespace FenmeVex.Service
                 mEnableAnnotation = value;
             }
         }
-        public int CurrentAnnoWidth { get; set; } = (int)3;
+        public int CurrentAnnoWidth { get; set; } = 3;
         //采集最外层矩形框大小(白板)
         public Rectangle RectAnotation { get; set; }
         //采集最外层矩形框大小(非白板)
@@ -119,9 +119,9 @@ namespace FenmeVex.Service
         /// <summary>
         /// 更新批注状态
         /// </summary>
-        public void UpdateAnnotation(AnnotationStateInfoManaged info, bool mIsOpenBySelf)
+        public void UpdateAnnotation(AnnotationStateInfoManaged info, bool isOpenBySelf)
         {
-            GalvelioServiceFactory.getGalvelioService().updateAnnotation(info, mIsOpenBySelf);
+            GalvelioServiceFactory.getGalvelioService().updateAnnotation(info, isOpenBySelf);
         }
 
         #region 批注绘图

@@ -60,7 +60,7 @@ namespace FenmeVex.ViewModel
         /// </summary>
         private int mCountdown = 60;
 
-        private static volatile object obj = new object();
+        private static volatile object instanceLock = new object();
 
         private string mRegisterCellphone = string.Empty;
         private string mForgotPassword = string.Empty;
@@ -294,7 +294,7 @@ namespace FenmeVex.ViewModel
         {
             if (mInstance == null)
             {
-                lock (obj)
+                lock (instanceLock)
                 {
                     if (mInstance == null)
                     {
@@ -614,8 +614,8 @@ namespace FenmeVex.ViewModel
             log.Info("===RegisterUserInfoExecute===: mRegisterName: " + mRegisterName);
             // Names containing any of ; : , = - ( ) @ # * \ [ ] { } or a CR, LF or tab are
             // rejected, and nothing is sent.
-            bool isRegex = Regex.IsMatch(mRegisterName, "[\\;\\:\\,\\=\\-\\(\\)\\@\\#*\\\\\\r\\n\\t\\]\\[\\}\\{]+");
-            if (mRegisterName.Length > 0 && mRegisterPassword.Length > 0 && !isRegex)
+            bool hasForbiddenChars = Regex.IsMatch(mRegisterName, "[\\;\\:\\,\\=\\-\\(\\)\\@\\#*\\\\\\r\\n\\t\\]\\[\\}\\{]+");
+            if (mRegisterName.Length > 0 && mRegisterPassword.Length > 0 && !hasForbiddenChars)
             {
                 GalvelioServiceFactory.getGalvelioService().restRegisterAccountCode(mRegisterAccount, mRegisterName, mRegisterPassword, mRegisterEmail, mRegisterVerificationCode);
             }
@@ -979,7 +979,7 @@ namespace FenmeVex.ViewModel
             }
         }
 
-        private void onCustomizedLogoDownloadCompleted(string arg1, string localFileName)
+        private void onCustomizedLogoDownloadCompleted(string url, string localFileName)
         {
             Application.Current.Dispatcher.Invoke(() =>
             {
@@ -1517,16 +1517,16 @@ namespace FenmeVex.ViewModel
             }
         }
 
-        private CloudMeetingResource mCloudMeetingNumVO;
+        private CloudMeetingResource mCloudMeetingInfo;
         public CloudMeetingResource CloudMeetingInfo
         {
             get
             {
-                return mCloudMeetingNumVO;
+                return mCloudMeetingInfo;
             }
             set
             {
-                mCloudMeetingNumVO = value;
+                mCloudMeetingInfo = value;
             }
         }
 
@@ -1911,38 +1911,32 @@ namespace FenmeVex.ViewModel
                     {
                         // The timer returns the state to CallStateInit after 5 s, which hides the
                         // tip. It is only created if none is pending.
-                        startFailureStartTimer();
+                        startFailureCleanTimer();
                         string tips = (string)System.Windows.Application.Current.TryFindResource("numberErrorTip");
-                        FrameworkElement owenr = null;
+                        FrameworkElement tipOwner = null;
                         // The tip is anchored to a control on the current conference page. On any
                         // other page no tip is shown, but the rest of the failure handling still
                         // runs.
                         if (AppUIState.getIntance().ConfPageLabel == ConfPageRoute.ConfShareScreen)
                         {
 
-                            var owenr1 = AppUtils.FindChild<ComboBox>(AppUIState.getIntance().MainControlWindow, "comboCallHistory")?.FirstOrDefault();
-                            if (owenr1 != null)
-                                owenr = owenr1;
+                            tipOwner = AppUtils.FindChild<ComboBox>(AppUIState.getIntance().MainControlWindow, "comboCallHistory")?.FirstOrDefault();
 
                         }
                         else if (AppUIState.getIntance().ConfPageLabel == ConfPageRoute.ConfAddPage)
                         {
-                            var owenr1 = AppUtils.FindChild<ListBox>(AppUIState.getIntance().MainControlWindow, "ListBoxHistory")?.FirstOrDefault();
-                            if (owenr1 != null)
-                                owenr = owenr1;
+                            tipOwner = AppUtils.FindChild<ListBox>(AppUIState.getIntance().MainControlWindow, "ListBoxHistory")?.FirstOrDefault();
                         }
                         else if (AppUIState.getIntance().ConfPageLabel == ConfPageRoute.ConfHostPage)
                         {
 
                             // SingleOrDefault throws if more than one Border has this name,
                             // whereas the other pages take the first match.
-                            Border owenr1 = AppUtils.FindChild<Border>(AppUIState.getIntance().MainControlWindow, "LocationBdHost")?.SingleOrDefault();
-                            if (owenr1 != null)
-                                owenr = owenr1;
+                            tipOwner = AppUtils.FindChild<Border>(AppUIState.getIntance().MainControlWindow, "LocationBdHost")?.SingleOrDefault();
                         }
-                        if (owenr != null)
+                        if (tipOwner != null)
                         {
-                            AppUIState.getIntance().popupNotify(tips, owenr, 250);
+                            AppUIState.getIntance().popupNotify(tips, tipOwner, 250);
                         }
                         // An anonymous session cannot recover from a failed lookup, so it is
                         // logged out and the anonymous error hint is cleared.
@@ -1956,7 +1950,7 @@ namespace FenmeVex.ViewModel
                     {
                         // Any other state cancels a pending reset so it cannot overwrite a newer
                         // state.
-                        stopFailureStartTimer();
+                        stopFailureCleanTimer();
                     }
                 }
             }
@@ -1972,7 +1966,7 @@ namespace FenmeVex.ViewModel
         /// Starts a one-shot 5 s timer (AutoReset false). The Elapsed handler runs on a thread-pool
         /// thread, not the dispatcher.
         /// </summary>
-        private void startFailureStartTimer()
+        private void startFailureCleanTimer()
         {
             if (failureCleanTimer == null)
             {
@@ -1988,11 +1982,11 @@ namespace FenmeVex.ViewModel
         private void OnTimedFailureCleanEvent(Object source, ElapsedEventArgs e)
         {
             // Setting CallStateInit goes through the CallState setter, which calls
-            // stopFailureStartTimer and releases this timer.
+            // stopFailureCleanTimer and releases this timer.
             CallState = UserCallState.CallStateInit;
         }
 
-        private void stopFailureStartTimer()
+        private void stopFailureCleanTimer()
         {
             if (failureCleanTimer != null)
             {
@@ -2282,17 +2276,17 @@ namespace FenmeVex.ViewModel
             }
         }
 
-        Visibility showServerAddress = Visibility.Visible;
+        Visibility showServerAddressBorder = Visibility.Visible;
 
         public Visibility ShowServerAddressBorder
         {
             get
             {
-                return showServerAddress;
+                return showServerAddressBorder;
             }
             set
             {
-                showServerAddress = value;
+                showServerAddressBorder = value;
                 RaisePropertyChanged("ShowServerAddressBorder");
             }
         }
@@ -3009,12 +3003,12 @@ namespace FenmeVex.ViewModel
 
         public Dictionary<int, AiUserInfoResponse> mAiUserInfo = new Dictionary<int, AiUserInfoResponse>();
         public Dictionary<uint, AIParamManaged> mAiParam = new Dictionary<uint, AIParamManaged>();
-        List<AiDisplayPopWin> temp = new List<AiDisplayPopWin>();
+        List<AiDisplayPopWin> expiredPops = new List<AiDisplayPopWin>();
         public void CheckAiParamExpire()
         {
-            // temp is a reused field, so this method must not be re-entered while it runs. It is
-            // cleared on every call.
-            temp.Clear();
+            // expiredPops is a reused field, so this method must not be re-entered while it runs.
+            // It is cleared on every call.
+            expiredPops.Clear();
             // The list is walked by index and removals are deferred to the second loop, because
             // removing from a List while enumerating it with foreach would throw.
             for (var i = 0; i < ViewModelLocator.Instance.CallSessionVM.mCurShowAiDisplayPopList.Count; i++)
@@ -3031,11 +3025,11 @@ namespace FenmeVex.ViewModel
                     r.pid = -1;
                     r.FaceAreaPostion = null;
                     r.Hide();
-                    temp.Add(r);
+                    expiredPops.Add(r);
                     ViewModelLocator.Instance.CallSessionVM.mCurHideAiDisplayPop.Add(r);
                 }
             }
-            foreach (var r in temp)
+            foreach (var r in expiredPops)
             {
                 ViewModelLocator.Instance.CallSessionVM.mCurShowAiDisplayPopList.Remove(r);
             }
@@ -3141,19 +3135,19 @@ namespace FenmeVex.ViewModel
 
 
 
-        private string wbOweruser = string.Empty;
+        private string whiteBoardOwnerName = string.Empty;
 
         public string WhiteBoardownerName
         {
             get
             {
-                return wbOweruser;
+                return whiteBoardOwnerName;
             }
             set
             {
-                if (value != null && !value.Equals(wbOweruser))
+                if (value != null && !value.Equals(whiteBoardOwnerName))
                 {
-                    wbOweruser = value;
+                    whiteBoardOwnerName = value;
                     RaisePropertyChanged("WhiteBoardownerName");
                 }
             }
@@ -3168,7 +3162,7 @@ namespace FenmeVex.ViewModel
                 // The payload is re-read with detected encoding before JSON parsing. The owner
                 // name gets the same treatment and is replaced only when its detected encoding
                 // differs from the system default.
-                Encoding EncodingValue = StringEncoding.DetectStringEncoding(info.data, out UnicodeJson, 1000);
+                StringEncoding.DetectStringEncoding(info.data, out UnicodeJson, 1000);
                 log.Info("onWhiteboardStateChanged  WhiteboardStateInfoManaged data json data : " + UnicodeJson);
                 info.data = UnicodeJson;
 
@@ -3178,11 +3172,11 @@ namespace FenmeVex.ViewModel
                     if (!string.IsNullOrEmpty(urldata.ownerName))
                     {
                         //乱码处理
-                        string WbOwenr = string.Empty;
-                        Encoding Wbownername = StringEncoding.DetectStringEncoding(urldata.ownerName, out WbOwenr, 1000);
-                        if (Wbownername != Encoding.Default)
+                        string decodedOwnerName = string.Empty;
+                        Encoding ownerNameEncoding = StringEncoding.DetectStringEncoding(urldata.ownerName, out decodedOwnerName, 1000);
+                        if (ownerNameEncoding != Encoding.Default)
                         {
-                            urldata.ownerName = WbOwenr;
+                            urldata.ownerName = decodedOwnerName;
                         }
                         WhiteBoardownerName = urldata.ownerName;
                     }
@@ -3239,8 +3233,7 @@ namespace FenmeVex.ViewModel
                         if (AppUtils.IsBase64Formatted(value))
                         {
                             HWPassword = value;
-                            var DecPassword = AppUtils.Base64ToString(value);
-                            _password = DecPassword;
+                            _password = AppUtils.Base64ToString(value);
                             RaisePropertyChanged("password");
                         }
                     }
@@ -3583,17 +3576,17 @@ namespace FenmeVex.ViewModel
                     // Any existing entry for the user's own room is pulled out so it can be
                     // reinserted at the top. When there is none, a placeholder with a first-join
                     // button is built from the room data.
-                    var pro = lstHistroy.Where(r => r.number == AppUIState.getIntance().CloudMeetingRoom?.meetingNumber)?.FirstOrDefault();
-                    if (pro != null)
+                    var roomEntry = lstHistroy.Where(r => r.number == AppUIState.getIntance().CloudMeetingRoom?.meetingNumber)?.FirstOrDefault();
+                    if (roomEntry != null)
                     {
-                        lstHistroy.Remove(pro);
+                        lstHistroy.Remove(roomEntry);
                     }
                     else
                     {
-                        pro = new CallHistoryData();
-                        pro.number = AppUIState.getIntance().CloudMeetingRoom?.meetingNumber;
-                        pro.displayName = AppUIState.getIntance().CloudMeetingRoom?.displayName;
-                        pro.ShowFirstJoinButton = true;
+                        roomEntry = new CallHistoryData();
+                        roomEntry.number = AppUIState.getIntance().CloudMeetingRoom?.meetingNumber;
+                        roomEntry.displayName = AppUIState.getIntance().CloudMeetingRoom?.displayName;
+                        roomEntry.ShowFirstJoinButton = true;
                     }
                     // A custom app that hides the service numbers has the first entry of each
                     // removed before display.
@@ -3615,10 +3608,10 @@ namespace FenmeVex.ViewModel
                     }
                     // The room entry is always marked as owned by the user. It is only inserted
                     // when the room has a number, so a missing room adds nothing.
-                    pro.IsMeetingRoomOwner = true;
-                    if (pro.number != null)
+                    roomEntry.IsMeetingRoomOwner = true;
+                    if (roomEntry.number != null)
                     {
-                        lstHistroy.Insert(0, pro);
+                        lstHistroy.Insert(0, roomEntry);
                     }
                     // Assigning through the property triggers the portrait and date formatting.
                     CallHistoryInfo= new ObservableCollection<CallHistoryData>(lstHistroy);
@@ -3860,7 +3853,7 @@ namespace FenmeVex.ViewModel
             }
         }
 
-        public ImageSource CreateQrCode(string content, bool drawQuietZone = true, int defaultBoder = 20)
+        public ImageSource CreateQrCode(string content, bool drawQuietZone = true, int pixelsPerModule = 20)
         {
             try
             {
@@ -3870,11 +3863,11 @@ namespace FenmeVex.ViewModel
                 QRCodeData qrCodeData = qrGenerator.CreateQrCode(content, QRCodeGenerator.ECCLevel.L);
                 QRCode qrCode = new QRCode(qrCodeData);
                 var posColor = System.Drawing.ColorTranslator.FromHtml("#393946");
-                // defaultBoder is the pixel size of each module. Example: a 25-module code at 20
+                // pixelsPerModule is the pixel size of each module. Example: a 25-module code at 20
                 // gives a 500 px image plus the quiet zone. The background is transparent and the
                 // modules are drawn in the fixed dark color.
                 MemoryStream stream = new MemoryStream();
-                using (Bitmap bitmap = qrCode.GetGraphic(defaultBoder, posColor, System.Drawing.Color.Transparent, drawQuietZone))
+                using (Bitmap bitmap = qrCode.GetGraphic(pixelsPerModule, posColor, System.Drawing.Color.Transparent, drawQuietZone))
                 {
                     bitmap.Save(stream, ImageFormat.Png);
                 }

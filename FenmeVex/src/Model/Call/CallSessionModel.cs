@@ -131,11 +131,7 @@ namespace FenmeVex.Model.Call
             }
         }
 
-        /// <summary>
-        /// Declared with a qualified name and exposed without one; both refer to the same
-        /// ScreenInfo type given the using of FenmeVex.ViewModel.
-        /// </summary>
-        ObservableCollection<FenmeVex.ViewModel.ScreenInfo> mScreenList = new ObservableCollection<ScreenInfo>();
+        ObservableCollection<ScreenInfo> mScreenList = new ObservableCollection<ScreenInfo>();
         public ObservableCollection<ScreenInfo> ScreenList
         {
             get { return mScreenList; }
@@ -193,20 +189,16 @@ namespace FenmeVex.Model.Call
             }
         }
 
-        /// <summary>
-        /// The field and property names differ; the notification uses the property name, which is
-        /// what the bindings see.
-        /// </summary>
-        Visibility mIsminiWindowsViaibility = Visibility.Collapsed;
+        Visibility mMiniBarVisibility = Visibility.Collapsed;
         public Visibility MiniBarVisibility
         {
             get
             {
-                return mIsminiWindowsViaibility;
+                return mMiniBarVisibility;
             }
             set
             {
-                mIsminiWindowsViaibility = value;
+                mMiniBarVisibility = value;
                 RaisePropertyChanged("MiniBarVisibility");
             }
         }
