@@ -16,7 +16,7 @@ using Xunit;
 
 namespace FenmeVex.Tests
 {
-    /// <summary>The login window's jobs through IGalvelioService, against the stand-in, waiting for the events the program gets.</summary>
+    /// <summary>The login window's calls through IGalvelioService, against the stand-in, waiting for the events the program gets.</summary>
     public class GalvelioServiceTests : ServerTest, IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "fenmevex-" + Guid.NewGuid().ToString("N"));
